@@ -23,7 +23,7 @@ namespace BBreaker
 			Messenger.Broadcast (message.ToString(), mode);
 		}
 
-		public static void AddListener<T>(T message, Action action) where T : struct, IConvertible
+		public static void AddListener<T>(T message, System.Action action) where T : struct, IConvertible
 		{
 			if (!typeof(T).IsEnum) {
 				throw new ArgumentException("T must be an enumerated type");
@@ -32,7 +32,7 @@ namespace BBreaker
 			Messenger.AddListener (message.ToString(), action);
 		}
 
-		public static void RemoveListener<T>(T message, Action action) where T : struct, IConvertible
+		public static void RemoveListener<T>(T message, System.Action action) where T : struct, IConvertible
 		{
 			if (!typeof(T).IsEnum) {
 				throw new ArgumentException("T must be an enumerated type");
@@ -49,12 +49,12 @@ namespace BBreaker
 			Broadcast<Message> (message, mode);
 		}
 
-		public static void AddListener(Message message, Action action)
+		public static void AddListener(Message message, System.Action action)
 		{
 			AddListener<Message> (message, action);
 		}
 
-		public static void RemoveListener(Message message, Action action)
+		public static void RemoveListener(Message message, System.Action action)
 		{
 			RemoveListener<Message> (message, action);
 		}

@@ -1,4 +1,4 @@
-using NorlaZa.AlviRix.PBrick.LevelData;
+using Mode = NorlaZa.AlviRix.PBrick.LevelData.Mode;
 using UnityEngine;
 using UnityEngine.UI;
 using DORRATO;

@@ -209,7 +209,7 @@ namespace BBreaker
         /// was granted. The callback only runs through the popup's close, so with no rewards it is
         /// never called.
         /// </summary>
-        void SupplyPurchasedProduct(BBreaker.Data.Product product, Action callback = null)
+        void SupplyPurchasedProduct(BBreaker.Data.Product product, System.Action callback = null)
         {
             var rewards = new System.Collections.Generic.List<Data.Reward>();
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using DORRATO;
 using DORRATO.UI;
 using DORRATO.Sys;
 using DORRATO.Sound;
@@ -66,7 +67,7 @@ namespace BBreaker
         /// Only one sequencer is held at a time. A second call replaces the reference before the
         /// first one finishes.
         /// </summary>
-        protected bool StartSequencedProcess(Action endCallback, params Sequencer.Processor[] processorList)
+        protected bool StartSequencedProcess(System.Action endCallback, params Sequencer.Processor[] processorList)
         {
             var go = new GameObject("[Sequence processor]");
             go.transform.parent = transform;

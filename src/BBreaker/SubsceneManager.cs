@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using DORRATO;
 using DORRATO.UI;
 using DORRATO.Sys;
 using DORRATO.Sound;

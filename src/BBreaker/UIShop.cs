@@ -124,7 +124,7 @@ namespace BBreaker
                 var product = s_delayedProcessedList[0];
                 s_delayedProcessedList.RemoveAt(0);
 
-                var productData = SystemBehaviour<Table.TableManager>.Instance.GetInstance<Data.ProductTable>().Find<Data.Product>(product.definition.id);
+                var productData = SystemBehaviour<DORRATO.Table.TableManager>.Instance.GetInstance<Data.ProductTable>().Find<Data.Product>(product.definition.id);
                 SupplyPurchasedProduct(productData, ShowDelayedProcess);
             }
         }

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using NorlaZa.AlviRix.PBrick.LevelData;
+using LevelData = NorlaZa.AlviRix.PBrick.LevelData;
 using MoreMountains.NiceVibrations;
 using System;
 using System.Collections;
@@ -250,7 +250,7 @@ namespace BBreaker
         private void UpdateNextButtonState()
         {
             // The Next button is enabled only if the following stage level is available.
-            m_nextButton.interactable = LevelManager.Instance.IsAvailableLevel(Mode.Stage, (CurrentLevel + 1));
+            m_nextButton.interactable = LevelManager.Instance.IsAvailableLevel(LevelData.Mode.Stage, (CurrentLevel + 1));
         }
 
         private void ThrowStar(int index)

@@ -5,7 +5,7 @@ namespace BBreaker
 {
     public class UIWithdrawConsent : UILayer
     {
-        public Action OnWithdrawCallback;
+        public System.Action OnWithdrawCallback;
 
         #region Btn Handler
         public void OnWithdraw()

@@ -12,7 +12,7 @@ namespace BBreaker.Function
         {
             // A ball that already has an ability keeps it; this only grants an ability to a ball
             // that has none.
-            if (Ball.Ability.NONE != ball.CurAbility)
+            if (Ball.Ability.None != ball.CurAbility)
                 return;
 
             ball.SetAbility(m_ability, m_value);

@@ -306,7 +306,7 @@ namespace DORRATO.Sound
 			m_uiAudioSource.PlayOneShot( clip, m_fxVolume );
 		}
 
-		public void PlayOneShot( AudioClip clip, float volume )
+		public void PlayOneShot( AudioClip clip, float volume = 1f )
 		{
 			if( !clip || IsMuted ) return;
 

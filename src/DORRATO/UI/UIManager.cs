@@ -253,7 +253,7 @@ namespace DORRATO.UI
 
                 uiLayer = InstantiateLayer(res, uiName);
                 
-				if( UILayer.Type.HUD == uiLayer.m_layerType )
+				if( UILayer.Type.Hud == uiLayer.m_layerType )
 				{
 					m_storedLayerList.Add(uiName, uiLayer);
 				}
@@ -347,7 +347,7 @@ namespace DORRATO.UI
 			{
 				// Only one HUD is tracked as current, and HUD layers are never pushed onto the
 				// popup stack.
-				if(targetLayer.m_layerType == UILayer.Type.HUD)
+				if(targetLayer.m_layerType == UILayer.Type.Hud)
 				{
                     m_curHudLayer = targetLayer;
                     SetRectTransform((RectTransform)targetLayer.transform, m_hudLayer);
@@ -402,7 +402,7 @@ namespace DORRATO.UI
 		/// </summary>
 		public void OnClose(UILayer uiLayer)
 		{
-			if( uiLayer.m_layerType != UILayer.Type.HUD)
+			if( uiLayer.m_layerType != UILayer.Type.Hud)
 			{
 				m_popupLayerStack.Remove(uiLayer);
                 GameObject.Destroy(uiLayer.gameObject);
@@ -435,7 +435,7 @@ namespace DORRATO.UI
         private bool IsPointerOverUIObject()
         {
             PointerEventData eventDataCurrentPosition = new PointerEventData(EventSystem.current);
-            eventDataCurrentPosition.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+            eventDataCurrentPosition.position = new Vector2(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y);
             List<RaycastResult> results = new List<RaycastResult>();
             EventSystem.current.RaycastAll(eventDataCurrentPosition, results);
 
@@ -515,7 +515,7 @@ namespace DORRATO.UI
         {
             return Instance.Open<UIMessage>("Message", TextTable.Localize(caption), TextTable.Localize(message), leftButtonCallBack, TextTable.Localize(strLeftButton), rightButtonCallBack, TextTable.Localize(strRightButton));
         }
-        public void ShowProgress(bool visible, bool useBlank = false)
+        public void ShowProgress(bool visible = true, bool useBlank = false)
         {
             if (useBlank && m_blankProgressBar)
             {
@@ -577,7 +577,7 @@ namespace DORRATO.UI
         void Update()
         {
 
-            if(Input.GetKeyDown(KeyCode.Escape))
+            if(UnityEngine.Input.GetKeyDown(KeyCode.Escape))
             {
                 Log.Trace("Input escape: " + m_popupLayerStack.Count);
 

@@ -1,0 +1,7 @@
+namespace BBreaker.Context
+{
+	// Holds the namespace that files import; nothing in it is used yet.
+	internal static class ContextNamespace
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace BBreaker
+{
+	/// <summary>
+	/// Build indices of the game's scenes.
+	/// </summary>
+	public enum Scene
+	{
+		Intro = 0,
+		Main = 1,
+	}
+}
