@@ -158,17 +158,7 @@ namespace DG.Tweening
 			return ToFloat(target, () => target.alpha, a => target.alpha = a, endValue, duration, false);
 		}
 
-		public static Tweener DOFade(this Image target, float endValue, float duration)
-		{
-			return ToFloat(target, () => target.color.a, a =>
-			{
-				Color c = target.color;
-				c.a = a;
-				target.color = c;
-			}, endValue, duration, false);
-		}
-
-		public static Tweener DOFade(this Text target, float endValue, float duration)
+		public static Tweener DOFade(this Graphic target, float endValue, float duration)
 		{
 			return ToFloat(target, () => target.color.a, a =>
 			{

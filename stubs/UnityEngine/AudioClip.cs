@@ -6,13 +6,5 @@ namespace UnityEngine
 		private AudioClip()
 		{
 		}
-
-		/// <summary>Makes a blank placeholder clip.</summary>
-		public static AudioClip Create(string name)
-		{
-			AudioClip clip = new AudioClip();
-			clip.name = name;
-			return clip;
-		}
 	}
 }

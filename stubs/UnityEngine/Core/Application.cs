@@ -35,11 +35,6 @@ namespace UnityEngine
 			get { return true; }
 		}
 
-		public static bool isEditor
-		{
-			get { return false; }
-		}
-
 		/// <summary>A folder under the current directory, so a run in a fresh folder starts as a new install.</summary>
 		public static string persistentDataPath
 		{
@@ -90,11 +85,6 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Console.WriteLine(message);
-		}
-
-		public static void LogFormat(string format, params object[] args)
-		{
-			Console.WriteLine(format, args);
 		}
 
 		public static void LogWarning(object message)

@@ -11,7 +11,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour m_owner;
-		internal readonly IEnumerator m_root;
 		internal readonly string m_methodName;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal bool m_done;
@@ -22,7 +21,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			m_owner = owner;
-			m_root = routine;
 			m_methodName = methodName;
 			m_stack.Push(routine);
 		}
@@ -33,16 +31,6 @@ namespace UnityEngine
 		internal readonly float m_seconds;
 
 		public WaitForSeconds(float seconds)
-		{
-			m_seconds = seconds;
-		}
-	}
-
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal readonly float m_seconds;
-
-		public WaitForSecondsRealtime(float seconds)
 		{
 			m_seconds = seconds;
 		}

@@ -528,7 +528,6 @@ namespace UnityEngine.Host
 		{
 			GameObject go = new GameObject(src.name, false, src.transform.GetType());
 			go.layer = src.layer;
-			go.tag = src.tag;
 			go.m_activeSelf = src.m_activeSelf;
 			map[src] = go;
 			map[src.transform] = go.transform;
@@ -744,11 +743,6 @@ namespace UnityEngine.Host
 				{
 					c.m_until = Time.time + seconds.m_seconds;
 				}
-				WaitForSecondsRealtime realtime = yielded as WaitForSecondsRealtime;
-				if (realtime != null)
-				{
-					c.m_until = Time.unscaledTime + realtime.m_seconds;
-				}
 				return;
 			}
 		}
@@ -762,10 +756,6 @@ namespace UnityEngine.Host
 			if (c.m_wait is WaitForSeconds)
 			{
 				return Time.time >= c.m_until;
-			}
-			if (c.m_wait is WaitForSecondsRealtime)
-			{
-				return Time.unscaledTime >= c.m_until;
 			}
 			Coroutine other = c.m_wait as Coroutine;
 			if (other != null)

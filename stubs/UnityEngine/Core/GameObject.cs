@@ -13,10 +13,6 @@ namespace UnityEngine
 		internal bool m_dontDestroyOnLoad;
 		internal bool m_pendingDestroy;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name, params Type[] components)
 			: this(name, false, Array.IndexOf(components, typeof(RectTransform)) >= 0 ? typeof(RectTransform) : typeof(Transform))
 		{
@@ -41,8 +37,6 @@ namespace UnityEngine
 		}
 
 		public int layer { get; set; }
-
-		public string tag { get; set; } = "Untagged";
 
 		public Transform transform
 		{

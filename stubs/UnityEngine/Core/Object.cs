@@ -81,23 +81,6 @@ namespace UnityEngine
 			return (T)Engine.Instantiate(original, null);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Engine.Instantiate(original, parent);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			T clone = (T)Engine.Instantiate(original, null);
-			Transform t = Engine.TransformOf(clone);
-			if (t)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return clone;
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			return Engine.Instantiate(original, null);

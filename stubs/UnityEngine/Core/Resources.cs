@@ -25,11 +25,6 @@ namespace UnityEngine
 			return Load(path, typeof(T)) as T;
 		}
 
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object asset = LoadAsset(path);
@@ -271,7 +266,7 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static void Save()
+		private static void Save()
 		{
 			File.WriteAllText(s_file ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), Values.ToString(Formatting.Indented));
 		}
@@ -283,17 +278,6 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value)
-		{
-			Set(key, value);
-		}
-
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			JToken value = Values[key];
-			return value != null && value.Type == JTokenType.Float ? (float)value : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value)
 		{
 			Set(key, value);
 		}
@@ -320,12 +304,6 @@ namespace UnityEngine
 			{
 				Save();
 			}
-		}
-
-		public static void DeleteAll()
-		{
-			Values.RemoveAll();
-			Save();
 		}
 	}
 

@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
@@ -17,7 +16,6 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = frameTime;
-			unscaledTime += frameTime;
 			deltaTime = frameTime * timeScale;
 			time += deltaTime;
 		}
@@ -26,7 +24,6 @@ namespace UnityEngine
 		{
 			time = 0f;
 			deltaTime = 0f;
-			unscaledTime = 0f;
 			unscaledDeltaTime = 0f;
 			timeScale = 1f;
 			frameCount = 0;

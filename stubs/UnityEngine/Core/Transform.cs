@@ -32,16 +32,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount
-		{
-			get { return m_children.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return m_children[index];
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return new List<Transform>(m_children).GetEnumerator();
@@ -114,20 +104,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetAsFirstSibling()
-		{
-			if (m_parent != null)
-			{
-				m_parent.m_children.Remove(this);
-				m_parent.m_children.Insert(0, this);
-			}
-		}
-
-		public int GetSiblingIndex()
-		{
-			return m_parent != null ? m_parent.m_children.IndexOf(this) : 0;
-		}
-
 		public Transform Find(string path)
 		{
 			Transform current = this;
@@ -169,12 +145,6 @@ namespace UnityEngine
 			set { m_localScale = value; }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return m_localRotation.eulerAngles; }
-			set { m_localRotation = Quaternion.Euler(value.x, value.y, value.z); }
-		}
-
 		public Vector3 position
 		{
 			get { return m_parent != null ? m_parent.TransformPoint(m_localPosition) : m_localPosition; }
@@ -209,12 +179,6 @@ namespace UnityEngine
 		public Vector3 up
 		{
 			get { return rotation * Vector3.up; }
-			set { rotation = FromToRotation(Vector3.up, value); }
-		}
-
-		public Vector3 right
-		{
-			get { return rotation * Vector3.right; }
 		}
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -248,13 +212,6 @@ namespace UnityEngine
 		{
 			return new Quaternion(-q.x, -q.y, -q.z, q.w);
 		}
-
-		private static Quaternion FromToRotation(Vector3 from, Vector3 to)
-		{
-			// 2D use only: a rotation about z from one direction to the other.
-			float angle = Mathf.Atan2(to.y, to.x) - Mathf.Atan2(from.y, from.x);
-			return Quaternion.Euler(0f, 0f, angle * Mathf.Rad2Deg);
-		}
 	}
 
 	public class RectTransform : Transform
@@ -264,13 +221,6 @@ namespace UnityEngine
 		public Vector2 anchorMax { get; set; } = new Vector2(1f, 1f);
 		public Vector2 offsetMin { get; set; }
 		public Vector2 offsetMax { get; set; }
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-
-		public Vector2 anchoredPosition
-		{
-			get { return new Vector2(localPosition.x, localPosition.y); }
-			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		}
 
 		public Vector3 anchoredPosition3D
 		{
@@ -289,13 +239,7 @@ namespace UnityEngine
 				anchorMax = r.anchorMax;
 				offsetMin = r.offsetMin;
 				offsetMax = r.offsetMax;
-				pivot = r.pivot;
 			}
-		}
-
-		public Rect rect
-		{
-			get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); }
 		}
 	}
 }
