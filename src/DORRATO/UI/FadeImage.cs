@@ -1,4 +1,5 @@
 using System;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,10 +13,7 @@ namespace DORRATO.UI
 	{
 		public Image m_image;
 
-		private float m_from;
 		private float m_to;
-		private float m_duration;
-		private float m_elapsed;
 		private bool m_fading = false;
 		private Action m_callback;
 
@@ -31,26 +29,13 @@ namespace DORRATO.UI
 			}
 		}
 
-		private float Alpha
-		{
-			get { return Target ? Target.color.a : 0f; }
-			set
-			{
-				if (Target)
-				{
-					var color = Target.color;
-					color.a = value;
-					Target.color = color;
-				}
-			}
-		}
-
 		public void FadeSet(float alpha)
 		{
 			m_fading = false;
+			Target.DOKill();
 
 			gameObject.SetActive(true);
-			Alpha = alpha;
+			SetAlpha(alpha);
 
 			if (alpha <= 0f)
 			{
@@ -97,35 +82,25 @@ namespace DORRATO.UI
 		{
 			gameObject.SetActive(true);
 
-			m_from = Alpha;
 			m_to = to;
-			m_duration = duration;
-			m_elapsed = 0f;
 			// A callback still waiting from an interrupted fade runs at the end of this one.
 			m_callback += action;
 			m_fading = true;
+			Target.DOKill();
 
 			if (duration <= 0f)
 			{
 				Finish();
+				return;
 			}
+			Target.DOFade(to, duration).SetEase(Ease.Linear).SetUpdate(UpdateType.Normal, true).OnComplete(Finish);
 		}
 
-		private void Update()
+		private void SetAlpha(float alpha)
 		{
-			if (!m_fading)
-			{
-				return;
-			}
-
-			m_elapsed += Time.unscaledDeltaTime;
-			if (m_elapsed < m_duration)
-			{
-				Alpha = Mathf.Lerp(m_from, m_to, m_elapsed / m_duration);
-				return;
-			}
-
-			Finish();
+			var color = Target.color;
+			color.a = alpha;
+			Target.color = color;
 		}
 
 		private void Finish()
@@ -134,7 +109,7 @@ namespace DORRATO.UI
 			m_callback = null;
 			m_fading = false;
 
-			Alpha = m_to;
+			SetAlpha(m_to);
 			if (m_to <= 0f)
 			{
 				gameObject.SetActive(false);

@@ -1,3 +1,4 @@
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,58 +12,46 @@ namespace DORRATO.UI.Helper
 		public Text m_text;
 		public string m_format = "{0:n0}";
 
-		private int m_from;
 		private int m_target;
-		private float m_duration;
-		private float m_elapsed;
-		private bool m_running = false;
 		private int m_value;
+		private Tweener m_tween = null;
 
 		public void InitValue(int value)
 		{
-			m_running = false;
+			Stop();
 			m_target = value;
 			Show(value);
 		}
 
 		public void SetValue(int target, float duration)
 		{
-			m_from = m_value;
-			m_target = target;
-			m_duration = duration;
-			m_elapsed = 0f;
-			m_running = true;
-
 			// An inactive counter cannot run, so it shows the target at once.
 			if (duration <= 0f || !isActiveAndEnabled)
 			{
 				InitValue(target);
-			}
-		}
-
-		private void Update()
-		{
-			if (!m_running)
-			{
 				return;
 			}
 
-			m_elapsed += Time.unscaledDeltaTime;
-			if (m_elapsed < m_duration)
-			{
-				Show(Mathf.RoundToInt(Mathf.Lerp(m_from, m_target, m_elapsed / m_duration)));
-			}
-			else
-			{
-				InitValue(m_target);
-			}
+			Stop();
+			m_target = target;
+			m_tween = DOTween.To(value => Show(Mathf.RoundToInt(value)), m_value, target, duration)
+				.SetEase(Ease.Linear).SetUpdate(UpdateType.Normal, true);
 		}
 
 		private void OnDisable()
 		{
-			if (m_running)
+			if (null != m_tween)
 			{
 				InitValue(m_target);
+			}
+		}
+
+		private void Stop()
+		{
+			if (null != m_tween)
+			{
+				m_tween.Kill();
+				m_tween = null;
 			}
 		}
 

@@ -1,3 +1,4 @@
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,11 +11,8 @@ namespace DORRATO.UI.Helper
 	{
 		public Slider m_slider;
 
-		private float m_from;
 		private float m_target;
-		private float m_duration;
-		private float m_elapsed;
-		private bool m_running = false;
+		private Tweener m_tween = null;
 
 		private Slider Target
 		{
@@ -42,49 +40,40 @@ namespace DORRATO.UI.Helper
 
 		public void InitValue(float value)
 		{
-			m_running = false;
+			Stop();
 			m_target = value;
 			Value = value;
 		}
 
 		public void SetValue(float target, float duration)
 		{
-			m_from = Value;
-			m_target = target;
-			m_duration = duration;
-			m_elapsed = 0f;
-			m_running = true;
-
 			// An inactive slider cannot run, so it takes the target at once.
 			if (duration <= 0f || !isActiveAndEnabled)
 			{
 				InitValue(target);
-			}
-		}
-
-		private void Update()
-		{
-			if (!m_running)
-			{
 				return;
 			}
 
-			m_elapsed += Time.unscaledDeltaTime;
-			if (m_elapsed < m_duration)
-			{
-				Value = Mathf.Lerp(m_from, m_target, m_elapsed / m_duration);
-			}
-			else
-			{
-				InitValue(m_target);
-			}
+			Stop();
+			m_target = target;
+			m_tween = DOTween.To(value => Value = value, Value, target, duration)
+				.SetEase(Ease.Linear).SetUpdate(UpdateType.Normal, true);
 		}
 
 		private void OnDisable()
 		{
-			if (m_running)
+			if (null != m_tween)
 			{
 				InitValue(m_target);
+			}
+		}
+
+		private void Stop()
+		{
+			if (null != m_tween)
+			{
+				m_tween.Kill();
+				m_tween = null;
 			}
 		}
 	}
