@@ -18,7 +18,7 @@ namespace UnityEngine.Host
 		private static readonly List<Object> s_destroyQueue = new List<Object>();
 		private static readonly Dictionary<int, System.Action> s_scenes = new Dictionary<int, System.Action>();
 		private static readonly List<KeyValuePair<AsyncOperation, int>> s_sceneLoads = new List<KeyValuePair<AsyncOperation, int>>();
-		private static readonly Dictionary<string, MethodInfo> s_messages = new Dictionary<string, MethodInfo>();
+		private static readonly Dictionary<(Type, string, int), MethodInfo> s_messages = new Dictionary<(Type, string, int), MethodInfo>();
 		private static int s_loading;
 		private static bool s_inEndOfFrame;
 		private static float s_fixedTime;
@@ -253,7 +253,7 @@ namespace UnityEngine.Host
 
 		private static MethodInfo FindMethod(Type type, string name, int paramCount)
 		{
-			string key = type.FullName + ":" + name + ":" + paramCount;
+			var key = (type, name, paramCount);
 			MethodInfo found;
 			if (s_messages.TryGetValue(key, out found))
 			{
