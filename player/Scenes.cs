@@ -82,10 +82,11 @@ namespace BBreaker.Start
 			};
 			Add<FloatingDigitDriver>("FloatingDigits", null);
 
+			// The board wakes before MainScene, which parks it until a play subscene starts.
+			BrickPlayBoard board = Object.Instantiate(Resources.Load<BrickPlayBoard>("Prefab/PlayBoard"));
 			MainScene main = Add<MainScene>("MainScene", null);
 			main.m_devIndicator = Add<Transform>("DevIndicator", main.transform).gameObject;
-			main.m_playBoard = Add<BrickPlayBoard>("PlayBoard", null);
-			main.m_playBoard.m_launcher = Add<Launcher>("Launcher", main.m_playBoard.transform);
+			main.m_playBoard = board;
 
 			SubsceneManager subscenes = Add<SubsceneManager>("Subscenes", main.transform);
 			main.m_subsceneManager = subscenes;

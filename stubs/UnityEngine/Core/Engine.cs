@@ -29,9 +29,6 @@ namespace UnityEngine.Host
 		/// <summary>Exceptions thrown by the game's messages, logged and swallowed as Unity does.</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 
-		/// <summary>The 2D physics step, run after each FixedUpdate.</summary>
-		public static System.Action<float> PhysicsStep;
-
 		private class PendingInvoke
 		{
 			public MonoBehaviour m_target;
@@ -139,10 +136,7 @@ namespace UnityEngine.Host
 				s_fixedTime += Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
 				RunMessage("FixedUpdate");
-				if (PhysicsStep != null)
-				{
-					PhysicsStep(Time.fixedDeltaTime);
-				}
+				Physics2D.Simulate(Time.fixedDeltaTime);
 				Time.deltaTime = scaled;
 			}
 			RunStarts();

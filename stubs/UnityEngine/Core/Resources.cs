@@ -103,8 +103,8 @@ namespace UnityEngine
 				else if (json["type"] != null)
 				{
 					asset = (Object)Activator.CreateInstance(FindType((string)json["type"]), true);
-					Serializer.FillNulls(asset);
 					Serializer.Populate(asset, (JObject)json["fields"] ?? new JObject(), new PrefabLoader());
+					Serializer.FillNulls(asset);
 				}
 				else
 				{
