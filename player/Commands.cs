@@ -71,14 +71,14 @@ namespace BBreaker.Start
 			return !Engine.QuitRequested;
 		}
 
+		// By the control's name, else by a text it shows (a stage number on the map).
 		private static void Click(string name, TextWriter output)
 		{
-			foreach (Selectable control in ScreenPrinter.Controls())
+			List<Selectable> controls = ScreenPrinter.Controls().ToList();
+			Selectable control = controls.FirstOrDefault(c => c.name == name)
+				?? controls.FirstOrDefault(c => c.GetComponentsInChildren<Text>().Any(t => t.enabled && t.text == name));
+			if (control != null)
 			{
-				if (control.name != name)
-				{
-					continue;
-				}
 				Button button = control as Button;
 				if (button != null)
 				{

@@ -12,13 +12,21 @@ namespace BBreaker.Start
 {
 	public static class ScreenPrinter
 	{
-		/// <summary>Active, interactable buttons and toggles; the top popup's first when popups are open.</summary>
+		/// <summary>Active, interactable buttons and toggles that a tap can reach; the top popup's first.</summary>
 		public static IEnumerable<Selectable> Controls()
 		{
 			List<Selectable> all = new List<Selectable>();
 			foreach (GameObject root in Engine.Roots.ToArray())
 			{
 				all.AddRange(root.GetComponentsInChildren<Selectable>().Where(s => s.interactable && (s is Button || s is Toggle)));
+			}
+			// A modal popup covers what lies under it: only it and the layers opened over it take taps.
+			UIManager ui = UIManager.Instance;
+			if (ui != null && ui.IsModalOpen)
+			{
+				List<Transform> popups = ui.m_popupLayer.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
+				int top = popups.FindLastIndex(t => t.GetComponent<UILayer>().m_layerType != UILayer.Type.Tip);
+				all = all.Where(s => popups.Skip(top).Contains(s.GetComponentInParent<UILayer>().transform)).ToList();
 			}
 			all.Reverse();
 			return all;

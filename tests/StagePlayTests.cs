@@ -6,9 +6,9 @@ namespace BBreaker.Tests
 	public class StagePlayTests
 	{
 		// A new player's start goes into stage 1; the board shows its bricks after the start popup.
-		private static readonly string[] Stage1 = { "wait 8", "click Start", "wait 5" };
+		internal static readonly string[] Stage1 = { "wait 8", "click Start", "wait 5" };
 		// A shot aimed a little left of straight up: on stage 1 it leaves one brick, at (-2, 3) once scrolled.
-		private static readonly string[] FirstShot = { "touch 540 1300", "drag 500 1300", "release" };
+		internal static readonly string[] FirstShot = { "touch 540 1300", "drag 500 1300", "release" };
 
 		private static string Play(params string[] commands)
 		{
