@@ -16,6 +16,12 @@ namespace BBreaker.Tests
 
 		public static string Run(string folder, params string[] commands)
 		{
+			return RunWithLocale(null, folder, commands);
+		}
+
+		/// <summary>The machine's locale (when given, else this machine's own) gives the region that the consent rules read.</summary>
+		public static string RunWithLocale(string locale, string folder, params string[] commands)
+		{
 			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "BBreaker.Start.dll") + "\"")
 			{
 				WorkingDirectory = folder,
@@ -23,6 +29,11 @@ namespace BBreaker.Tests
 				RedirectStandardOutput = true,
 				UseShellExecute = false,
 			};
+			if (locale != null)
+			{
+				start.Environment["LANG"] = locale;
+				start.Environment["LC_ALL"] = locale;
+			}
 			using (Process process = Process.Start(start))
 			{
 				process.StandardInput.Write(string.Join("\n", commands) + "\n");
