@@ -78,14 +78,14 @@ namespace BBreaker
             EventMessenger.AddListener(Message.ResultFailed, OnFailedLevel);
             EventMessenger.AddListener(Message.ReplayLevel, OnReplayLevel);
             EventMessenger.AddListener(Message.NextLevel, OnNextLevel);
-            // Entering prepare loads the level at once. It runs before m_mode is parsed and before
-            // m_score is reset, so OnEnterPrepare overrides must not read either of them.
+		    m_score = 0;
+            // Entering prepare loads the level at once and reports a stored game's score. It runs
+            // before m_mode is parsed, so OnEnterPrepare overrides must not read it.
             SetState(STATE_PREPARE);
             
 			m_mode = (LevelData.Mode)Enum.Parse(typeof(LevelData.Mode), args[1] as string, true);
 			// Scrolling is off only in Ball100 mode.
 			m_playBoard.EnableScroll = (LevelData.Mode.Ball100 != m_mode);
-		    m_score = 0;
 		}
 
         public override void OnInactive()
