@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace BBreaker.Tests
@@ -23,7 +24,10 @@ namespace BBreaker.Tests
 			string lobby = Game.After(first, "[Hud] Lobby");
 			Assert.Contains("text: Game Points\n  text: 400", lobby.Replace("\r", ""));
 			Assert.Contains("button Column 2\n  text: 2\n  text: Next", lobby.Replace("\r", ""));
-			string output = Game.Run(folder, "wait 8", "click Start", "wait 4", "click Close", "wait 1", "click 3", "click 2", "wait 5", "screen");
+			string output = Game.Run(folder, "wait 8", "click Start", "wait 4", "click Close", "wait 1", "screen", "click 3", "click 2", "wait 5", "screen");
+			string map = Game.After(output.Substring(0, output.LastIndexOf("[Hud] Play")), "[Hud] Lobby").Replace("\r", "");
+			Assert.Contains("text: Stars\n  text: 3", map);
+			Assert.Contains("button Column 1\n  text: 1\n  text: *\n  text: *\n  text: *", map);
 			Assert.Contains("no active button or toggle named 3", output);
 			Assert.Contains("[Ads] Interstitial shown", output);
 			Assert.Contains("text: Stage 2", Game.After(output, "[Hud] Play"));
@@ -76,13 +80,21 @@ namespace BBreaker.Tests
 		[Fact]
 		public void TheRoulettesFirstSpinIsFreeAndTheNextCostsGamePoints()
 		{
-			string output = Lobby("click Close", "wait 1", "click Roulette", "wait 1", "screen", "click Spin", "wait 8", "screen", "wait 2", "click Confirm", "wait 1", "screen");
+			string output = Lobby("click Close", "wait 1", "click Roulette", "wait 1", "screen", "click Spin", "wait 8", "click Confirm", "wait 4", "screen",
+				"click Spin", "wait 8", "screen");
 
-			Assert.Contains("text: Free Spin", Game.After(output.Substring(0, output.IndexOf("[Popup] RewardMessage")), "[Popup] Roulette"));
-			Assert.Contains("[Popup] RewardMessage", output);
-			string paid = Game.After(output, "[Popup] Roulette");
-			Assert.DoesNotContain("Free Spin", paid);
-			Assert.Contains("button Spin\n  text: Spin\n  text: 100", paid.Replace("\r", ""));
+			string[] screens = output.Split("[Popup] Roulette").Skip(1).ToArray();
+			Assert.Contains("text: Free Spin", screens[0]);
+			Assert.Contains("button Spin\n  text: Spin\n  text: 100", screens[1].Replace("\r", ""));
+			// The second spin pays 100 game points and adds its prize, which may be game points too.
+			Match prize = Regex.Match(Game.After(output, "[Popup] RewardMessage"), @"text: Game Points\s+text: x ([\d,]+)");
+			int won = prize.Success ? int.Parse(prize.Groups[1].Value.Replace(",", "")) : 0;
+			Assert.Equal(Points(screens[1]) - 100 + won, Points(screens[2]));
+		}
+
+		private static int Points(string roulette)
+		{
+			return int.Parse(Regex.Match(roulette, @"Lucky Roulette\s+text: ([\d,]+)").Groups[1].Value.Replace(",", ""));
 		}
 
 		[Fact]
