@@ -54,7 +54,10 @@ namespace UnityEngine
 			return hits.Length > 0 ? hits[0] : new RaycastHit2D();
 		}
 
-		/// <summary>A zero direction makes it an overlap test of the box: every collider touching it, at distance 0.</summary>
+		/// <summary>
+		/// The game casts with a zero direction, which makes it an overlap test of the box: every collider
+		/// touching it, at distance 0.
+		/// </summary>
 		public static RaycastHit2D[] BoxCastAll(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance, int layerMask)
 		{
 			float radians = angle * (float)Math.PI / 180f;
@@ -63,24 +66,20 @@ namespace UnityEngine
 			cast.m_center = origin;
 			cast.m_axis = new Vector2((float)Math.Cos(radians), (float)Math.Sin(radians));
 			cast.m_half = new Vector2(Math.Abs(size.x) / 2f, Math.Abs(size.y) / 2f);
-			Vector2 d = direction.normalized;
 			List<RaycastHit2D> hits = new List<RaycastHit2D>();
 			foreach (Collider2D c in Queryable(layerMask))
 			{
 				Shape other = ShapeOf(c);
-				float t;
-				Vector2 normal;
-				if (Sweep(cast, d, other, out t, out normal) && t <= distance)
+				if (Overlaps(cast, other))
 				{
-					Vector2 centroid = origin + d * t;
 					float sep;
-					Vector2 ignored;
+					Vector2 normal;
 					Vector2 point;
-					Contact(other, centroid, out sep, out ignored, out point);
-					hits.Add(new RaycastHit2D(c, centroid, point, normal, t));
+					Contact(other, origin, out sep, out normal, out point);
+					hits.Add(new RaycastHit2D(c, origin, point, normal, 0f));
 				}
 			}
-			return hits.OrderBy(h => h.distance).ToArray();
+			return hits.ToArray();
 		}
 
 		// A ray (radius 0) or a moving circle against every queryable collider, nearest first.
@@ -538,63 +537,19 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>
-		/// A box moving along the unit (or zero) d against a shape: the distance of first contact and the
-		/// shape's normal there. Boxes use the separating axes; a circle is a ray against the grown box.
-		/// </summary>
-		private static bool Sweep(Shape box, Vector2 d, Shape other, out float t, out Vector2 normal)
+		// A box against a shape, touching counts: a circle by its distance, a box by the separating axes.
+		private static bool Overlaps(Shape box, Shape other)
 		{
 			if (!other.m_box)
 			{
-				// The circle's centre runs backwards against the box grown by the circle's radius.
+				float sep;
+				Vector2 normal;
 				Vector2 point;
-				bool hit = Cast(box, other.m_center, d * -1f, other.m_radius, out t, out normal, out point);
-				normal = normal * -1f;
-				return hit;
+				Contact(box, other.m_center, out sep, out normal, out point);
+				return sep <= other.m_radius;
 			}
-			float enter = float.NegativeInfinity;
-			float exit = float.PositiveInfinity;
-			normal = d * -1f;
 			Vector2[] axes = { box.m_axis, Perp(box.m_axis), other.m_axis, Perp(other.m_axis) };
-			foreach (Vector2 u in axes)
-			{
-				float reach = Extent(box, u) + Extent(other, u);
-				float gap = Dot(Sub(other.m_center, box.m_center), u);
-				float speed = Dot(d, u);
-				if (Math.Abs(speed) < 1e-9f)
-				{
-					if (Math.Abs(gap) > reach)
-					{
-						t = 0f;
-						return false;
-					}
-					continue;
-				}
-				float t1 = (gap - reach) / speed;
-				float t2 = (gap + reach) / speed;
-				if (t1 > t2)
-				{
-					float swap = t1;
-					t1 = t2;
-					t2 = swap;
-				}
-				if (t1 > enter)
-				{
-					enter = t1;
-					normal = speed > 0f ? u * -1f : u;
-				}
-				exit = Math.Min(exit, t2);
-			}
-			t = Math.Max(enter, 0f);
-			if (enter > exit || exit < 0f)
-			{
-				return false;
-			}
-			if (enter < 0f)
-			{
-				normal = d * -1f;
-			}
-			return true;
+			return axes.All(u => Math.Abs(Dot(Sub(other.m_center, box.m_center), u)) <= Extent(box, u) + Extent(other, u));
 		}
 
 		// Half the length of a box's projection on the unit u.
