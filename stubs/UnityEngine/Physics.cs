@@ -40,7 +40,7 @@ namespace UnityEngine
 			Transform tr = box.transform;
 			Vector3 scale = tr.lossyScale;
 			Quaternion rotation = tr.rotation;
-			Quaternion inverse = new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w);
+			Quaternion inverse = Quaternion.Inverse(rotation);
 			Vector3 center = tr.position + rotation * new Vector3(box.center.x * scale.x, box.center.y * scale.y, box.center.z * scale.z);
 			Vector3 half = new Vector3(Math.Abs(box.size.x * scale.x), Math.Abs(box.size.y * scale.y), Math.Abs(box.size.z * scale.z)) * 0.5f;
 			Vector3 o = inverse * (ray.origin - center);

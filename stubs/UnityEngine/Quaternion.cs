@@ -89,6 +89,12 @@ namespace UnityEngine
 			return f >= 360f || f == 0f ? 0f : f;
 		}
 
+		// The inverse of a unit rotation: its conjugate.
+		internal static Quaternion Inverse(Quaternion q)
+		{
+			return new Quaternion(-q.x, -q.y, -q.z, q.w);
+		}
+
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{
 			return new Quaternion(

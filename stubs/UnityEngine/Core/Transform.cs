@@ -154,7 +154,7 @@ namespace UnityEngine
 		public Quaternion rotation
 		{
 			get { return m_parent != null ? m_parent.rotation * m_localRotation : m_localRotation; }
-			set { m_localRotation = m_parent != null ? Inverse(m_parent.rotation) * value : value; }
+			set { m_localRotation = m_parent != null ? Quaternion.Inverse(m_parent.rotation) * value : value; }
 		}
 
 		public Vector3 eulerAngles
@@ -197,7 +197,7 @@ namespace UnityEngine
 			{
 				p = m_parent.InverseTransformPoint(p);
 			}
-			p = Inverse(m_localRotation) * (p - m_localPosition);
+			p = Quaternion.Inverse(m_localRotation) * (p - m_localPosition);
 			return new Vector3(Div(p.x, m_localScale.x), Div(p.y, m_localScale.y), Div(p.z, m_localScale.z));
 		}
 
@@ -206,11 +206,6 @@ namespace UnityEngine
 			m_localPosition = src.m_localPosition;
 			m_localRotation = src.m_localRotation;
 			m_localScale = src.m_localScale;
-		}
-
-		private static Quaternion Inverse(Quaternion q)
-		{
-			return new Quaternion(-q.x, -q.y, -q.z, q.w);
 		}
 	}
 
