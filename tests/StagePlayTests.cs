@@ -136,6 +136,20 @@ namespace BBreaker.Tests
 		}
 
 		[Fact]
+		public void ABrickBrokenInATurnAndBroughtBackByResetBreaksAgainOnTheNextShot()
+		{
+			// Extra balls keep the launch going, so Reset is still open when the first ball breaks Brick_0.
+			string[] shot = { "touch 540 1300", "drag 440 1300", "release", "wait 0.5" };
+			string output = Play(new[] { "click AddBall", "wait 1" }.Concat(shot).Concat(new[] { "click Reset", "wait 2", "screen" }).Concat(shot).Concat(new[] { "screen" }).ToArray());
+
+			string reset = Game.After(output.Substring(0, output.LastIndexOf("[Board]")), "[Board]");
+			Assert.Contains("brick Brick_0 at (-1.0, 1.0) durability 1", reset);
+			string again = Game.After(output, "[Board]");
+			Assert.Contains("[Board] score 10", again);
+			Assert.DoesNotContain("Brick_0", again);
+		}
+
+		[Fact]
 		public void ResetWithoutTheItemOrEnoughGamePointsShowsNotEnoughMoney()
 		{
 			string[] shotAndReset = { "touch 540 1300", "release", "wait 0.3", "click Reset", "wait 2" };

@@ -890,7 +890,7 @@ namespace BBreaker
 
         /// <summary>
         /// Undoes the deferred destroys of the current turn. Supporters go back into the supporter
-        /// list, but out-warps are not re-added to the warp list.
+        /// list and destroyables into the destroyable map, but out-warps are not re-added to the warp list.
         /// </summary>
         private void RevivalReservedEntities()
         {
@@ -901,6 +901,10 @@ namespace BBreaker
                 {
                     (entity as Supporter).FadeIn(0.5f, true);
                     m_supporterList.Add(entity as Supporter);
+                }
+                if (entity is Destroyable)
+                {
+                    m_destroyableEntities.Add(entity.gameObject.GetInstanceID(), entity as Destroyable);
                 }
                 entity.Activate();
                 entity.gameObject.SetActive(true);
