@@ -80,7 +80,9 @@ namespace BBreaker.Start
 			{
 				new UIManager.RatioConfig { m_comment = "9:16", m_ratio = 0.5625f, m_canvasScalerMatch = 0f, m_boardScale = 1f, m_availableTopBanner = true },
 			};
-			Add<FloatingDigitDriver>("FloatingDigits", null);
+			FloatingDigitDriver digits = Add<FloatingDigitDriver>("FloatingDigits", null);
+			digits.m_digitPrefab = Resources.Load<GameObject>("Prefab/FloatingDigit");
+			digits.m_textPrefab = Resources.Load<GameObject>("Prefab/FloatingText");
 
 			// The board wakes before MainScene, which parks it until a play subscene starts.
 			BrickPlayBoard board = Object.Instantiate(Resources.Load<BrickPlayBoard>("Prefab/PlayBoard"));
