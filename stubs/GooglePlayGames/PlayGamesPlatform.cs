@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games' PlayGamesPlatform (no network): signs a local user in, records scores and achievement progress in memory and logs them.
+// Stand-in for Google Play Games' PlayGamesPlatform (no network): signs a local user in, records achievement progress in memory and logs scores and progress.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,7 +13,6 @@ namespace GooglePlayGames
 		private static PlayGamesPlatform s_instance;
 
 		private readonly LocalUser m_localUser = new LocalUser();
-		private readonly Dictionary<string, long> m_bestScores = new Dictionary<string, long>();
 		private readonly Dictionary<string, double> m_progress = new Dictionary<string, double>();
 
 		private PlayGamesPlatform()
@@ -90,11 +89,6 @@ namespace GooglePlayGames
 				return;
 			}
 
-			long best;
-			if (!m_bestScores.TryGetValue(board, out best) || best < score)
-			{
-				m_bestScores[board] = score;
-			}
 			Debug.Log("[GPGS] Score reported: " + board + " " + score);
 			LaterFrame.Run(() => callback(true));
 		}

@@ -27,8 +27,6 @@ namespace Com.TheFallenGames.OSA.Core
 		protected TParams _Params;
 
 		private readonly List<TItemViewsHolder> m_viewsHolders = new List<TItemViewsHolder>();
-		// The item last scrolled to; nothing scrolls here.
-		private int m_scrolledToIndex = -1;
 
 		/// <summary>
 		/// An item prefab that sits inside the list is a template: it is hidden.
@@ -51,7 +49,6 @@ namespace Com.TheFallenGames.OSA.Core
 
 		public virtual void ScrollTo(int itemIndex, float normalizedOffsetFromViewportStart = 0f, float normalizedPositionOfItemPivotToUse = 0f)
 		{
-			m_scrolledToIndex = itemIndex;
 		}
 
 		void IOSA.ResetItems(int itemsCount)

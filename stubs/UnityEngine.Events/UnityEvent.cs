@@ -39,19 +39,9 @@ namespace UnityEngine.Events
 			m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
 		}
 
-		public void RemoveAllListeners()
-		{
-			Calls.Clear();
-		}
-
 		protected void AddCall(Delegate call)
 		{
 			Calls.Add(call);
-		}
-
-		protected void RemoveCall(Delegate call)
-		{
-			Calls.Remove(call);
 		}
 
 		/// <summary>
@@ -125,11 +115,6 @@ namespace UnityEngine.Events
 			AddCall(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			RemoveCall(call);
-		}
-
 		public void Invoke()
 		{
 			Delegate[] calls = InvokePersistentCalls(new object[0]);
@@ -146,11 +131,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			AddCall(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			RemoveCall(call);
 		}
 
 		public void Invoke(T0 arg0)

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
 		public Vector2 referenceResolution
 		{
 			get { return m_ReferenceResolution; }
-			set { m_ReferenceResolution = value; }
 		}
 
 		public float matchWidthOrHeight

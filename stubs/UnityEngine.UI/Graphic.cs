@@ -15,7 +15,6 @@ namespace UnityEngine.UI
 		public bool raycastTarget
 		{
 			get { return m_RaycastTarget; }
-			set { m_RaycastTarget = value; }
 		}
 
 		/// <summary>Nothing is drawn, so the fade is applied at once to the colour's alpha.</summary>

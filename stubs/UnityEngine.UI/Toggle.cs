@@ -25,7 +25,6 @@ namespace UnityEngine.UI
 		public ToggleEvent onValueChanged
 		{
 			get { return m_OnValueChanged; }
-			set { m_OnValueChanged = value; }
 		}
 
 		/// <summary>Setting the value it already has fires nothing.</summary>

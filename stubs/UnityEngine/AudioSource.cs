@@ -30,12 +30,6 @@ namespace UnityEngine
 			set { m_Mute = value; }
 		}
 
-		public bool loop
-		{
-			get { return m_Loop; }
-			set { m_Loop = value; }
-		}
-
 		public bool playOnAwake
 		{
 			get { return m_PlayOnAwake; }
@@ -61,11 +55,6 @@ namespace UnityEngine
 		}
 
 		public void Stop()
-		{
-			m_isPlaying = false;
-		}
-
-		public void Pause()
 		{
 			m_isPlaying = false;
 		}

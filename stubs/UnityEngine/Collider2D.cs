@@ -15,13 +15,6 @@ namespace UnityEngine
 		public bool isTrigger
 		{
 			get { return m_IsTrigger; }
-			set { m_IsTrigger = value; }
-		}
-
-		public Vector2 offset
-		{
-			get { return m_Offset; }
-			set { m_Offset = value; }
 		}
 
 		/// <summary>Not destroyed, enabled and on an active object: the physics sees it.</summary>
@@ -54,12 +47,6 @@ namespace UnityEngine
 	public class BoxCollider2D : Collider2D
 	{
 		[SerializeField] private Vector2 m_Size = Vector2.one;
-
-		public Vector2 size
-		{
-			get { return m_Size; }
-			set { m_Size = value; }
-		}
 
 		/// <summary>Half the size times the absolute lossyScale.</summary>
 		internal Vector2 WorldHalfSize()

@@ -37,22 +37,15 @@ namespace UnityEngine
 	public struct ContactPoint2D
 	{
 		private Vector2 m_point;
-		private Vector2 m_normal;
 
-		internal ContactPoint2D(Vector2 point, Vector2 normal)
+		internal ContactPoint2D(Vector2 point)
 		{
 			m_point = point;
-			m_normal = normal;
 		}
 
 		public Vector2 point
 		{
 			get { return m_point; }
-		}
-
-		public Vector2 normal
-		{
-			get { return m_normal; }
 		}
 	}
 }

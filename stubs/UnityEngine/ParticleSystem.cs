@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.ParticleSystem (no particles): holds its main settings and playing state.
+// Stand-in for Unity's UnityEngine.ParticleSystem (no particles): holds its main settings.
 namespace UnityEngine
 {
 	public class ParticleSystem : Component
@@ -7,50 +7,19 @@ namespace UnityEngine
 		[SerializeField] private float m_Duration = 5f;
 		[SerializeField] private Color m_StartColor = Color.white;
 
-		private bool m_playing;
-		private float m_playStartTime;
-
 		public MainModule main
 		{
 			get { return new MainModule(this); }
 		}
 
-		/// <summary>
-		/// A non-looping system stops by itself once its duration has passed on scaled time; an
-		/// inactive object plays nothing.
-		/// </summary>
-		public bool isPlaying
-		{
-			get
-			{
-				return m_playing && gameObject.activeInHierarchy
-					&& (m_Looping || Time.time - m_playStartTime < m_Duration);
-			}
-		}
-
-		/// <summary>Plays this system and the ones below it, as Unity's default does.</summary>
 		public void Play()
 		{
-			ParticleSystem[] systems = GetComponentsInChildren<ParticleSystem>(true);
-			for (int i = 0; i < systems.Length; ++i)
-			{
-				systems[i].m_playing = true;
-				systems[i].m_playStartTime = Time.time;
-			}
+			// No particles to play.
 		}
 
 		public void Stop(bool withChildren = true)
 		{
-			if (!withChildren)
-			{
-				m_playing = false;
-				return;
-			}
-			ParticleSystem[] systems = GetComponentsInChildren<ParticleSystem>(true);
-			for (int i = 0; i < systems.Length; ++i)
-			{
-				systems[i].m_playing = false;
-			}
+			// No particles to stop.
 		}
 
 		public void Emit(int count)
@@ -96,7 +65,6 @@ namespace UnityEngine
 			public Color color
 			{
 				get { return m_Color; }
-				set { m_Color = value; }
 			}
 
 			public static implicit operator MinMaxGradient(Color color)

@@ -7,36 +7,28 @@ namespace UnityEngine
 	public static class Physics
 	{
 		/// <summary>
-		/// The nearest BoxCollider of an active object on a layer of the mask. As in Unity, a box the ray
-		/// starts inside is not hit.
+		/// Whether the ray hits a BoxCollider of an active object on a layer of the mask within maxDistance.
+		/// As in Unity, a box the ray starts inside is not hit.
 		/// </summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
-			bool found = false;
-			float best = maxDistance;
 			foreach (GameObject root in Engine.Roots)
 			{
 				foreach (BoxCollider box in root.GetComponentsInChildren<BoxCollider>())
 				{
-					float t;
-					Vector3 normal;
-					if (((1 << box.gameObject.layer) & layerMask) != 0 && Hit(box, ray, out t, out normal) && t <= best)
+					if (((1 << box.gameObject.layer) & layerMask) != 0 && Hit(box, ray, maxDistance))
 					{
-						best = t;
-						found = true;
-						hitInfo = new RaycastHit(box, ray.origin + ray.direction * t, normal, t);
+						return true;
 					}
 				}
 			}
-			return found;
+			return false;
 		}
 
 		// Slab test in the box's own frame: centre = position + rotation * (center scaled), half = size * |lossyScale| / 2.
-		private static bool Hit(BoxCollider box, Ray ray, out float t, out Vector3 normal)
+		private static bool Hit(BoxCollider box, Ray ray, float maxDistance)
 		{
-			t = 0f;
-			normal = Vector3.zero;
 			Transform tr = box.transform;
 			Vector3 scale = tr.lossyScale;
 			Quaternion rotation = tr.rotation;
@@ -50,8 +42,6 @@ namespace UnityEngine
 			float[] extent = { half.x, half.y, half.z };
 			float enter = float.NegativeInfinity;
 			float exit = float.PositiveInfinity;
-			int enterAxis = -1;
-			float enterSide = 0f;
 			for (int axis = 0; axis < 3; axis++)
 			{
 				if (Math.Abs(dir[axis]) < 1e-9f)
@@ -64,28 +54,10 @@ namespace UnityEngine
 				}
 				float t1 = (-extent[axis] - origin[axis]) / dir[axis];
 				float t2 = (extent[axis] - origin[axis]) / dir[axis];
-				if (t1 > t2)
-				{
-					float swap = t1;
-					t1 = t2;
-					t2 = swap;
-				}
-				if (t1 > enter)
-				{
-					enter = t1;
-					enterAxis = axis;
-					enterSide = dir[axis] > 0f ? -1f : 1f;
-				}
-				exit = Math.Min(exit, t2);
+				enter = Math.Max(enter, Math.Min(t1, t2));
+				exit = Math.Min(exit, Math.Max(t1, t2));
 			}
-			if (enterAxis < 0 || enter < 0f || enter > exit)
-			{
-				return false;
-			}
-			t = enter;
-			Vector3 local = enterAxis == 0 ? new Vector3(enterSide, 0f, 0f) : enterAxis == 1 ? new Vector3(0f, enterSide, 0f) : new Vector3(0f, 0f, enterSide);
-			normal = rotation * local;
-			return true;
+			return enter >= 0f && enter <= exit && enter <= maxDistance;
 		}
 	}
 }

@@ -76,7 +76,7 @@ namespace UnityEngine
 					Vector2 normal;
 					Vector2 point;
 					Contact(other, origin, out sep, out normal, out point);
-					hits.Add(new RaycastHit2D(c, origin, point, normal, 0f));
+					hits.Add(new RaycastHit2D(c, origin, normal, 0f));
 				}
 			}
 			return hits.ToArray();
@@ -91,10 +91,9 @@ namespace UnityEngine
 			{
 				float t;
 				Vector2 normal;
-				Vector2 point;
-				if (Cast(ShapeOf(c), origin, d, radius, out t, out normal, out point) && t <= distance)
+				if (Cast(ShapeOf(c), origin, d, radius, out t, out normal) && t <= distance)
 				{
-					hits.Add(new RaycastHit2D(c, origin + d * t, point, normal, t));
+					hits.Add(new RaycastHit2D(c, origin + d * t, normal, t));
 				}
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
@@ -272,8 +271,8 @@ namespace UnityEngine
 				}
 				else
 				{
-					SendToBody(body, circle, "OnCollisionEnter2D", new Collision2D(other, new[] { new ContactPoint2D(point, normal) }));
-					Send(other.gameObject, "OnCollisionEnter2D", new Collision2D(circle, new[] { new ContactPoint2D(point, normal * -1f) }));
+					SendToBody(body, circle, "OnCollisionEnter2D", new Collision2D(other, new[] { new ContactPoint2D(point) }));
+					Send(other.gameObject, "OnCollisionEnter2D", new Collision2D(circle, new[] { new ContactPoint2D(point) }));
 				}
 			}
 			return !trigger && radius - sep > InsideTolerance;
@@ -402,25 +401,22 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// A ray from o along the unit d against the shape grown by radius (a moving circle): the distance,
-		/// the surface normal and the point on the shape. A start inside hits at 0 with the normal against d.
+		/// A ray from o along the unit d against the shape grown by radius (a moving circle): the distance
+		/// and the surface normal. A start inside hits at 0 with the normal against d.
 		/// </summary>
-		private static bool Cast(Shape s, Vector2 o, Vector2 d, float radius, out float t, out Vector2 normal, out Vector2 point)
+		private static bool Cast(Shape s, Vector2 o, Vector2 d, float radius, out float t, out Vector2 normal)
 		{
 			float sep;
 			Vector2 ignored;
-			Vector2 nearest;
-			Contact(s, o, out sep, out ignored, out nearest);
+			Contact(s, o, out sep, out ignored, out ignored);
 			if (sep < radius - InsideTolerance)
 			{
 				t = 0f;
 				normal = d * -1f;
-				point = radius > 0f ? nearest : o;
 				return true;
 			}
 			t = float.PositiveInfinity;
 			normal = Vector2.zero;
-			point = Vector2.zero;
 			if (d.sqrMagnitude == 0f)
 			{
 				return false;
@@ -455,7 +451,6 @@ namespace UnityEngine
 				}
 				normal = ToWorld(s, normal);
 			}
-			point = o + d * t + normal * -radius;
 			return true;
 		}
 

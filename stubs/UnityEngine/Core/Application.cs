@@ -96,11 +96,6 @@ namespace UnityEngine
 		{
 			Console.WriteLine("Error: " + message);
 		}
-
-		public static void LogException(Exception exception)
-		{
-			Engine.LogException(exception);
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
@@ -116,11 +111,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public sealed class HeaderAttribute : Attribute
 	{
-		public readonly string header;
-
 		public HeaderAttribute(string header)
 		{
-			this.header = header;
 		}
 	}
 

@@ -1,5 +1,4 @@
 // Stand-in for Unity's Component, Behaviour and MonoBehaviour: lookups, enabled state, coroutines, Invoke.
-using System;
 using System.Collections;
 using UnityEngine.Host;
 
@@ -28,11 +27,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return m_gameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return m_gameObject.GetComponent(type);
 		}
 
 		public T[] GetComponents<T>()

@@ -43,11 +43,6 @@ namespace UnityEngine
 			get { return (Transform)m_components[0]; }
 		}
 
-		public GameObject gameObject
-		{
-			get { return this; }
-		}
-
 		public bool activeSelf
 		{
 			get { return m_activeSelf; }

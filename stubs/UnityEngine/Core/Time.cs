@@ -8,7 +8,7 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime { get; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 
