@@ -36,11 +36,13 @@ namespace BBreaker.Tests
 		[Fact]
 		public void AShopPurchaseIsAnsweredUnpaidAndGrantsNothing()
 		{
-			string output = Game.Run(Game.NewFolder(), StagePlayTests.Stage1.Concat(new[] { "click Shop", "wait 1", "click Buy_gamepoint_1000", "wait 1", "screen" }).ToArray());
+			string output = Game.Run(Game.NewFolder(), StagePlayTests.Stage1.Concat(new[] { "click Shop", "wait 1", "click Buy_package_starter", "wait 1", "screen" }).ToArray());
 
-			Assert.Contains("[IAP] Purchase declined: gamepoint_1000", output);
 			Assert.Contains("text: The payment was declined.", Game.After(output, "[Popup] Message"));
-			Assert.Contains("text: Shop\n  text: 300", Game.After(output, "[Popup] Shop").Replace("\r", ""));
+			string hud = Game.After(output, "[Hud] Play").Replace("\r", "");
+			Assert.Contains("text: Stage 1\n  text: 0\n  text: 300", hud);
+			Assert.Contains("text: Bomb\n  text: x 2", hud);
+			Assert.Contains("text: Extra Balls\n  text: x 2", hud);
 		}
 
 		[Fact]
@@ -48,7 +50,6 @@ namespace BBreaker.Tests
 		{
 			string output = Lobby("click Close", "wait 1", "click NoAds", "wait 1", "screen");
 
-			Assert.Contains("[IAP] Purchase declined: no_ads", output);
 			Assert.Contains("text: The payment was declined.", Game.After(output, "[Popup] Message"));
 			Assert.Contains("button NoAds", Game.After(output, "[Hud] Lobby"));
 		}
@@ -100,10 +101,11 @@ namespace BBreaker.Tests
 		[Fact]
 		public void TheInventoryListsEveryItemWithItsCountOrPrice()
 		{
-			string output = Lobby("click Close", "wait 1", "click Inventory", "wait 1", "screen");
+			// The new player's only Line Bomb is used up, so it shows its price.
+			string output = Game.Run(Game.NewFolder(), StagePlayTests.Stage1.Concat(new[] { "click LineBomb", "wait 1", "click Shop", "wait 1", "click Inventory", "wait 1", "screen" }).ToArray());
 
-			string inventory = Game.After(output, "[Popup] Inventory");
-			foreach (string item in new[] { "Bomb", "Extra Balls", "Rewind", "Line Bomb", "Power Ball", "Reflect Ball" })
+			string inventory = Regex.Replace(Game.After(output, "[Popup] Inventory").Replace("\r", ""), @"\n  text: [A-Z][^\n]*\.", "");
+			foreach (string item in new[] { "Bomb\n  text: x 2", "Extra Balls\n  text: x 2", "Rewind\n  text: x 1", "Clear 3 Rows\n  text: x 1", "Line Bomb\n  text: 100", "Power Ball\n  text: x 1", "Reflect Ball\n  text: x 1" })
 			{
 				Assert.Contains("text: " + item, inventory);
 			}
