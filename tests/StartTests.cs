@@ -35,6 +35,18 @@ namespace BBreaker.Tests
 		}
 
 		[Fact]
+		public void AMalformedSaveIsReplacedByANewPlayerWhoseStartGoesIntoStageOne()
+		{
+			string folder = Game.NewFolder();
+			Directory.CreateDirectory(Path.Combine(folder, "persistent"));
+			File.WriteAllText(Path.Combine(folder, "persistent", "PlayerPrefs.json"), "{\"bbreaker.player\": \"not base64!\"}");
+
+			string output = Game.Run(folder, "wait 8", "click Start", "wait 5", "screen");
+
+			Assert.Contains("text: Stage 1", Game.After(output, "[Hud] Play"));
+		}
+
+		[Fact]
 		public void BackKeyOnTheTitleOpensQuitWhoseQuitButtonEndsTheProgram()
 		{
 			string output = Game.Run(Game.NewFolder(), "wait 11", "key escape", "wait 1", "screen", "click Quit", "screen");

@@ -1019,12 +1019,12 @@ namespace BBreaker
 
                 if (destroyable.CurDurability <= power)
                 {
-                    healthPower = power - destroyable.CurDurability - 1;
+                    healthPower = destroyable.CurDurability - 1;
                 }
 
                 if (0 < healthPower)
                 {
-                    destroyable.OnHit(power, false);
+                    destroyable.OnHit(healthPower, false);
                 }
             }
         }

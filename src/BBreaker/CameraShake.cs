@@ -44,6 +44,16 @@ namespace BBreaker
             s_instance = null;
         }
 
+        // Disabling stops the shake coroutine, so the zoom is put back and a later shake can start.
+        private void OnDisable()
+        {
+            if (isRunning)
+            {
+                isRunning = false;
+                m_camera.orthographicSize = m_defValue;
+            }
+        }
+
         void Start()
         {
             m_camera = Camera.main;

@@ -521,6 +521,7 @@ namespace BBreaker
                 }
                 else
                 {
+                    m_hitRenderer.enabled = true;
                     m_hitScaleTweener = m_hitRenderer.transform.DOScale(m_hitScale, 0.15f);
                     m_hitScaleTweener.SetAutoKill(false);
                 }

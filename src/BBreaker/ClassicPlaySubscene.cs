@@ -50,6 +50,10 @@ namespace BBreaker
 			m_levelData = LoadLevelImpl(level);
 
 			// Block instantiated level.
+			if (m_level != null)
+			{
+				m_level.Destroy();
+			}
             m_level = InstantiateLevel(m_levelData);
 			return true;
 		}

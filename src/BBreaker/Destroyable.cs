@@ -56,6 +56,7 @@ namespace BBreaker
                 // toggles it, so the piece is covered after its first scroll when m_coveredAtStart
                 // is true.
                 m_isCovered = !m_coveredAtStart;
+                m_isFirstCovered = true;
                 if (m_coverRenderer)
                 {
                     m_coverRenderer.gameObject.SetActive(m_isCovered);

@@ -550,8 +550,8 @@ public class Launcher : StateMachine
 
 		m_guider.Inactive();
 
-		// Unlike cleanup, balls are kept in the pool for reuse. The dropped and fired lists are
-		// cleared with the active list, so IsAllDropped starts from zero.
+		// Unlike cleanup, balls are kept in the pool for reuse. The dropped, fired and temporary
+		// lists are cleared with the active list, so IsAllDropped starts from zero.
 		for ( int i=0; i<m_additionalBalls.Count; ++i ) {
 			var ball = m_additionalBalls[i];
 			ball.gameObject.SetActive( false );
@@ -567,6 +567,7 @@ public class Launcher : StateMachine
 		m_firedBalls.Clear();
 		m_droppedBalls.Clear();
 		m_activeBalls.Clear();
+		m_temporaryBalls.Clear();
 	}
 	//-------------------------------------------------------------------------
 	protected void LateUpdate()

@@ -118,6 +118,10 @@ namespace BBreaker
         protected virtual bool LoadLevel(int level)
         {
             m_levelData = LevelManager.Instance.LoadLevel(m_playMode, level);
+            if (m_level != null)
+            {
+                m_level.Destroy();
+            }
             m_level = InstantiateLevel(m_levelData);
 
             return true;

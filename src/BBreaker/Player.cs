@@ -180,15 +180,14 @@ namespace BBreaker
                 try {
                     System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formmater = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                     formmater.Binder = new PlayerDataBinder();
-                    // A malformed Base64 string throws FormatException, which this catch does not
-                    // handle.
+                    // Malformed Base64 or a stored object of another type recreates the player too.
                     byte[] src = System.Convert.FromBase64String(playerData);
                     using (var stream = new System.IO.MemoryStream(src)) {
                         s_instance = (Player)formmater.Deserialize(stream);
                         s_instance.Initialize();
                     }
                 }
-                catch (System.Runtime.Serialization.SerializationException e) {
+                catch (System.Exception e) when (e is System.Runtime.Serialization.SerializationException || e is System.FormatException || e is System.InvalidCastException) {
                     Log.Error(e.Message);
                     CreateNewPlayer();
                     Save();
@@ -338,22 +337,25 @@ namespace BBreaker
             }
         }
 
+        // Days are counted from the calendar's start, so the same day of another month is a new day.
+        public static int Today {
+            get { return (System.DateTime.Today - System.DateTime.MinValue).Days; }
+        }
+
         public static bool IsNewDailyCheck {
             get {
-                // Compares only the day of the month, so the same date in the next month counts as
-                // already checked.
-                return false == (s_instance.m_latestCheckDay == System.DateTime.Now.Day);
+                return false == (s_instance.m_latestCheckDay == Today);
             }
         }
 
         public static bool DailyCheck()
         {
             // Advances at most once per calendar day.
-            if (s_instance.m_latestCheckDay == System.DateTime.Now.Day) {
+            if (s_instance.m_latestCheckDay == Today) {
                 return false;
             }
             else {
-                s_instance.m_latestCheckDay = System.DateTime.Now.Day;
+                s_instance.m_latestCheckDay = Today;
                 s_instance.m_checkedDays++;
                 return true;
             }
@@ -365,7 +367,7 @@ namespace BBreaker
 
         public static void SetAdRewarded()
         {
-            s_instance.m_adRewardedDay = System.DateTime.Now.Day;
+            s_instance.m_adRewardedDay = Today;
         }
 
         public static int DailySpinDay {
@@ -374,7 +376,7 @@ namespace BBreaker
 
         public static void UpdateDailySpin()
         {
-            s_instance.m_latestDailySpin = System.DateTime.Now.Day;
+            s_instance.m_latestDailySpin = Today;
         }
 
         public static Player.Item FindItem(BBreaker.Data.ItemType itemType)

@@ -62,7 +62,10 @@ namespace BBreaker
 
             // Hides the arrow on every 20th level, for example 20 and 40. Later code may hide it
             // again for level 0 or below.
-            this.m_arrowIndicator.gameObject.SetActive(0 < level % 20);
+            if (this.m_arrowIndicator)
+            {
+                this.m_arrowIndicator.gameObject.SetActive(0 < level % 20);
+            }
 
             if (Player.Stage.State.NoPlay == state)
             {

@@ -134,11 +134,12 @@ namespace BBreaker
                 m_reserved.gameObject.SetActive(false);
                 m_stage.gameObject.SetActive(true);
 
-                // Rows alternate direction to form a snake path. With a max level of 100, odd row
-                // 1 gets levels 91 to 95 from left to right, and even row 0 gets 100 down to 96.
+                // Rows alternate direction to form a snake path, counted down from the last whole
+                // group of 20 as the headers are. With a max level of 100, odd row 1 gets levels
+                // 91 to 95 from left to right, and even row 0 gets 100 down to 96.
                 if (0 < (m_model.m_index % 2)) {
                     for (int i = 0; i < m_stageColumns.Length; ++i) {
-                        int level = SystemBehaviour<LevelManager>.Instance.GetMaxLevel(LevelData.Mode.Stage) - 5 - m_model.m_index * 5 + i;
+                        int level = SystemBehaviour<LevelManager>.Instance.GetMaxLevel(LevelData.Mode.Stage) / 20 * 20 - 5 - m_model.m_index * 5 + i;
                         m_stageColumns[i].gameObject.SetActive(true);
                         m_stageColumns[i].SetLevel(level + 1, callback, m_model.m_color);
                     }
@@ -147,7 +148,7 @@ namespace BBreaker
                     for (int i = 0; i < m_stageColumns.Length; ++i) {
                         // The 5 and the -5 cancel, so this is the max level minus 5 per row, minus
                         // the column index.
-                        int level = 5 + (SystemBehaviour<LevelManager>.Instance.GetMaxLevel(LevelData.Mode.Stage) - 5) - m_model.m_index * 5 - i;
+                        int level = 5 + (SystemBehaviour<LevelManager>.Instance.GetMaxLevel(LevelData.Mode.Stage) / 20 * 20 - 5) - m_model.m_index * 5 - i;
                         m_stageColumns[i].gameObject.SetActive(true);
                         m_stageColumns[i].SetLevel(level, callback, m_model.m_color);
                     }
@@ -231,9 +232,9 @@ namespace BBreaker
         /// = 11. The scroll target is that row's item plus 2, clamped to the last item.
         /// </summary>
         public void ScrollToStage(int stage) {
-            int groupMax = SystemBehaviour<LevelManager>.Instance.GetMaxLevel(LevelData.Mode.Stage) / 5;
+            int groupMax = SystemBehaviour<LevelManager>.Instance.GetMaxLevel(LevelData.Mode.Stage) / 20 * 4;
 
-            int index = groupMax - stage / 5 - 1;
+            int index = groupMax - (stage - 1) / 5 - 1;
             // Stages above the max level would give a negative row, so the row is clamped to 0.
             index = Mathf.Max(0, index);
             if (index < m_rowList.Count) {

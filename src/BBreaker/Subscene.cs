@@ -65,17 +65,17 @@ namespace BBreaker
 
         /// <summary>
         /// Only one sequencer is held at a time. A second call replaces the reference before the
-        /// first one finishes.
+        /// first one finishes; each end points it back at its own sequencer before the callback.
         /// </summary>
         protected bool StartSequencedProcess(System.Action endCallback, params Sequencer.Processor[] processorList)
         {
             var go = new GameObject("[Sequence processor]");
             go.transform.parent = transform;
 
-            m_sequencer = go.AddComponent<Sequencer>();
+            var sequencer = m_sequencer = go.AddComponent<Sequencer>();
             if (null != m_sequencer)
             {
-                m_sequencer.Initialize(OnEndSequenceProcessor);
+                m_sequencer.Initialize(() => { m_sequencer = sequencer; endCallback(); });
 
                 foreach (var processor in processorList)
                 {

@@ -71,6 +71,12 @@ namespace BBreaker
         /// <param name="ball">Desired ball to use.</param>
         protected override void OnTrigger(Ball ball)
         {
+            // A non-continuous object takes each ball once per turn.
+            if (!m_continuous && m_userChecker.Contains(ball.Id))
+            {
+                return;
+            }
+
             base.OnTrigger(ball);
 
             ActivateHitFx(true);
@@ -90,8 +96,8 @@ namespace BBreaker
 
             if (!m_continuous)
             {
-                // When not continuous, the ball's id is recorded; the set is cleared on each
-                // DecreaseUses call.
+                // When not continuous, the ball's id is recorded and checked on the next trigger;
+                // the set is cleared on each DecreaseUses call.
                 m_userChecker.Add(ball.Id);
             }
         }

@@ -60,10 +60,8 @@ namespace BBreaker
             }
 
             if (m_adButton) {
-                // Only the day of the month is compared with the stored value. The same day number
-                // in another month counts as already rewarded.
-                m_rewardIndicator.SetActive(DateTime.Now.Day != PlayerManager.AdRewardDays);
-                m_adButton.SetInteractable(DateTime.Now.Day != PlayerManager.AdRewardDays);
+                m_rewardIndicator.SetActive(PlayerManager.Today != PlayerManager.AdRewardDays);
+                m_adButton.SetInteractable(PlayerManager.Today != PlayerManager.AdRewardDays);
             }
         }
         
@@ -116,7 +114,7 @@ namespace BBreaker
         }
 
         public void OnAdvertising() {
-            if (DateTime.Now.Day == PlayerManager.AdRewardDays) {
+            if (PlayerManager.Today == PlayerManager.AdRewardDays) {
                 return;
             }
 

@@ -23,6 +23,14 @@ namespace BBreaker
         public UnityEngine.UI.Button m_startButton;
         public UnityEngine.UI.Button m_updateButton;
 
+        private Vector3 m_updateButtonPosition;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            m_updateButtonPosition = m_updateButton.transform.localPosition;
+        }
+
         private void CheckTermsAndPrivacy()
         {
             // Only the EU and KR locales show a consent popup; elsewhere nothing is opened and
@@ -53,7 +61,7 @@ namespace BBreaker
             // The update button starts disabled and shifted 200 units right, off its place, and
             // slides back only when a newer version is found; the early returns leave it hidden.
             m_updateButton.interactable = false;
-            Vector3 position = m_updateButton.transform.localPosition;
+            Vector3 position = m_updateButtonPosition;
             m_updateButton.transform.localPosition = position + new Vector3(200, 0, 0);
 
             if (Application.internetReachability == NetworkReachability.NotReachable)
@@ -78,9 +86,10 @@ namespace BBreaker
             else
                 latestVersion = FirebaseRemoteConfig.GetValue("version_android").StringValue;
 
-            // Case-insensitive ordinal string comparison, not numeric, so "1.10" sorts below "1.9"
-            // and would not trigger an update from 1.9.
-            if (string.Compare(Application.version, latestVersion, true) < 0)
+            // Compared as version numbers, so "1.10" is newer than "1.9". A missing or malformed
+            // remote value shows no update.
+            Version latest;
+            if (Version.TryParse(latestVersion, out latest) && new Version(Application.version) < latest)
             {
                 m_updateButton.interactable = true;
                 m_updateButton.transform.DOLocalMoveX(position.x, 0.50f)

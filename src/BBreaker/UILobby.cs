@@ -254,9 +254,8 @@ namespace BBreaker
 
         private void UpdateDailyRewardStatus(bool withAnimation)
         {
-            // Compares only the day of the month, so a claim on the same day number a month later
-            // counts as done. The button shifts 90 units right when nothing is available.
-            if (PlayerManager.IsNewDailyCheck || DateTime.Now.Day != PlayerManager.AdRewardDays)
+            // The button shifts 90 units right when nothing is available.
+            if (PlayerManager.IsNewDailyCheck || PlayerManager.Today != PlayerManager.AdRewardDays)
             {
                 m_dailyIndicator.SetActive(true);
                 m_dailyJumpIndicator.IsActive = true;
@@ -291,9 +290,9 @@ namespace BBreaker
 
         void UpdateRouletteStatus(bool withAnimation = true)
         {
-            // Same day-of-month comparison as the daily reward; the button shifts 95 units right
-            // when the spin is used.
-            if (DateTime.Now.Day != PlayerManager.DailySpinDay)
+            // Same day comparison as the daily reward; the button shifts 95 units right when the
+            // spin is used.
+            if (PlayerManager.Today != PlayerManager.DailySpinDay)
             {
                 m_rouletteIndicator.SetActive(true);
                 m_rouletteJumpIndicator.IsActive = true;

@@ -219,6 +219,9 @@ namespace BBreaker {
 			
 			if(active) {
 				SoundManager.Instance.PlayUISfx(m_warningSfxClip);
+				// A hide still running is dropped, so its end does not deactivate the warning.
+				m_warningCanvas.DOKill();
+				m_warningCanvas.transform.DOKill();
 				m_warningCanvas.gameObject.SetActive(true);
 				m_warningCanvas.alpha = 0.0f;
 				m_warningCanvas.DOFade(1.0f, 0.3f);

@@ -97,10 +97,8 @@ namespace BBreaker
 
 		private void UpdatePaymentInfo()
 		{
-			// Only the day of month is stored, so a spin on the same day number of another month
-			// counts as already spun.
-			m_freeGroup.SetActive(!(DateTime.Now.Day == PlayerManager.DailySpinDay));
-			m_payGroup.SetActive(DateTime.Now.Day == PlayerManager.DailySpinDay);
+			m_freeGroup.SetActive(!(PlayerManager.Today == PlayerManager.DailySpinDay));
+			m_payGroup.SetActive(PlayerManager.Today == PlayerManager.DailySpinDay);
 		}
 
 		private void Update()
@@ -202,7 +200,7 @@ namespace BBreaker
 		{
             // After the free daily spin each spin costs points; failing to pay opens the shop
             // instead of spinning.
-            if (DateTime.Now.Day == PlayerManager.DailySpinDay)
+            if (PlayerManager.Today == PlayerManager.DailySpinDay)
             {
                 if(!PlayerManager.ConsumeGamePoint(SystemBehaviour<Configure>.Instance.m_rouletteCost))
                 {

@@ -60,7 +60,7 @@ namespace BBreaker.Action
             var curTime = Time.time;
             // Time since start is normalized to 0..1 for SmoothStep; e.g. 0.25 s into a 1 s fade
             // gives t = 0.25. A zero duration skips straight to the final alpha.
-            if((curTime - m_startTime) <= m_duration)
+            if((curTime - m_startTime) < m_duration)
             {
                 float duration = (curTime - m_startTime) / m_duration;
                 float alpha = Mathf.SmoothStep(m_fromAlpha, m_toAlpha, duration);
