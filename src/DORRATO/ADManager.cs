@@ -302,15 +302,21 @@ namespace DORRATO
             }
             else
             {
-                // Any existing view that has not finished loading is replaced without being
-                // destroyed.
-                this.m_middleBannerView = new GoogleMobileAds.Api.BannerView(this.Unit.m_middleBannerUnitId, GoogleMobileAds.Api.AdSize.MediumRectangle, GoogleMobileAds.Api.AdPosition.Top);
+                // Any existing view that has not finished loading is destroyed and replaced.
+                if (this.m_middleBannerView != null)
+                {
+                    this.m_middleBannerView.Destroy();
+                }
+                var view = this.m_middleBannerView = new GoogleMobileAds.Api.BannerView(this.Unit.m_middleBannerUnitId, GoogleMobileAds.Api.AdSize.MediumRectangle, GoogleMobileAds.Api.AdPosition.Top);
                 this.m_middleBannerView.OnAdFailedToLoad += (object sender, GoogleMobileAds.Api.AdFailedToLoadEventArgs args) =>
                 {
                     Log.Error("Middle Banner Ad Failed: " + args.Message + ", Id: " + this.Unit.m_middleBannerUnitId);
-                    this.m_isMiddleBannerLoaded = false;
-                    this.m_middleBannerView.Destroy();
-                    this.m_middleBannerView = null;
+                    view.Destroy();
+                    if (this.m_middleBannerView == view)
+                    {
+                        this.m_isMiddleBannerLoaded = false;
+                        this.m_middleBannerView = null;
+                    }
                 };
                 this.m_middleBannerView.OnAdLoaded += this.OnMiddleBannerLoaded;
 
@@ -507,9 +513,12 @@ namespace DORRATO
         /// </summary>
         IEnumerator CallFailedResult()
         {
+            // The callback is taken now, so a later request keeps its own and this one runs once.
+            var callback = m_resultCallback;
+            m_resultCallback = null;
             yield return new WaitForSeconds(0.1f);
-            if (m_resultCallback != null)
-                m_resultCallback(false);
+            if (callback != null)
+                callback(false);
         }
 
         public void ShowInterstitial(string type, bool ignoreInterval, Action<bool> resultCallback = null)
@@ -676,11 +685,13 @@ namespace DORRATO
         {
             if (m_curInterstitial != null)
             {
-                // This runs the frame after Show, while m_result may still be None, which is
-                // reported as false.
-                OnInterstitialFinish(Result.True == m_curInterstitial.m_result);
-                m_curInterstitial.m_result = Result.None;
-                m_curInterstitial = null;
+                // The result is reported once the ad has closed or failed.
+                if (Result.None != m_curInterstitial.m_result)
+                {
+                    OnInterstitialFinish(Result.True == m_curInterstitial.m_result);
+                    m_curInterstitial.m_result = Result.None;
+                    m_curInterstitial = null;
+                }
             }
             else
             {

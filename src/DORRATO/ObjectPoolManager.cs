@@ -20,7 +20,7 @@ namespace DORRATO
 
         // data member --------------------------------------------------------
 
-        public GameObject[] m_preInstantiates = null;
+        public GameObject[] m_preInstantiates = new GameObject[0];
 
         private Transform m_rootTransform = null;
         private System.Collections.Hashtable m_activatedObjects = new System.Collections.Hashtable();
@@ -216,8 +216,8 @@ namespace DORRATO
         
         private void DestroyImpl(GameObject objectToDestroy)
         {
-            // A second call for an object already returned finds no entry here, so it falls to the
-            // unmanaged branch and the object is destroyed rather than restored twice.
+            // A second call for an object already returned finds no entry here; it is logged and
+            // left in its cache, and only an object that no cache made is destroyed.
             if (true == m_activatedObjects.ContainsKey(objectToDestroy))
             {
                 IReusableObject reusable = objectToDestroy.GetComponent<IReusableObject>();
@@ -238,7 +238,10 @@ namespace DORRATO
             else
             {
                 Log.Error("Not managed object - " + objectToDestroy.name );
-                Destroy(objectToDestroy);
+                if (null == objectToDestroy.GetComponent<ObjectCacheHelper>())
+                {
+                    Destroy(objectToDestroy);
+                }
             }
         }
     }

@@ -137,11 +137,14 @@ namespace DORRATO.Sound
 			&&	m_bgmCurrent.name.Equals( audioClip.name ) )
 				return;
 
+			// A fade still running for an earlier request is stopped, so only one writes the source.
+			StopAllCoroutines();
 			StartCoroutine( _playMusic( audioClip, fadeTime ) );
 		}
 
 		public void StopMusic( float fadeTime = 0f )
 		{
+			StopAllCoroutines();
 			StartCoroutine( _playMusic( null, fadeTime ) );
 		}
 

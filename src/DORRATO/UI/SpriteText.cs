@@ -75,7 +75,7 @@ namespace DORRATO.UI
             // Digits are placed from least significant to most, moving left from zero. A number of
             // zero or below produces no digits and hides every renderer. Digits beyond m_maxPlace
             // are dropped.
-            while (0 != number && index < m_renderers.Count)
+            while (0 < number && index < m_renderers.Count)
             {
                 queue = number % 10;
                 number /= 10;
@@ -92,7 +92,7 @@ namespace DORRATO.UI
 
                 // Apply position of each numbers
                 m_renderers[index].transform.localPosition = position;
-                position.x -= halfSize * 0.0100f;
+                position.x -= halfSize * 0.00500f;
                 totalWidth += halfSize * 0.0100f;
                 
                 index += 1;
@@ -120,9 +120,9 @@ namespace DORRATO.UI
 
 		public void UpdateRenderOrder(int baseOrder)
 		{
-            for(int i = 1; i < m_renderers.Count; ++i)
+            for(int i = 0; i < m_renderers.Count; ++i)
             {
-                m_renderers[i].sortingOrder = m_renderers[0].sortingOrder;
+                m_renderers[i].sortingOrder = baseOrder;
             }
 		}
     }

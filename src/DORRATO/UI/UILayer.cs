@@ -140,7 +140,7 @@ namespace DORRATO.UI
                 {
                     // Slides content 20 units down during the fade; y 0 ends at -20.
                     m_contentTransform.DOLocalMoveY(m_contentTransform.transform.localPosition.y - 20, m_closeDuration)
-                        .SetEase(m_openEaseType).SetUpdate(UpdateType.Normal, true);
+                        .SetEase(m_closeEaseType).SetUpdate(UpdateType.Normal, true);
                 }
             }
             else

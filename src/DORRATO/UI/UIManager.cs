@@ -135,10 +135,10 @@ namespace DORRATO.UI
 			float aspectRatio = m_camera.aspect;
 			Log.Trace("Camera aspect ratio: " + aspectRatio);
 
-			// Scans from the last config down and keeps the first one whose ratio is not below the
+			// Scans from the first config up and keeps the first one whose ratio is not below the
 			// camera aspect. The configs are expected to be sorted by ascending ratio. If every
 			// ratio is below the aspect, no config is chosen and the scaler is left untouched.
-			for( int i = m_ratioConfigs.Length -1; i >= 0; -- i )
+			for( int i = 0; i < m_ratioConfigs.Length; ++ i )
 			{
                 var config = m_ratioConfigs[i];
                 

@@ -95,6 +95,11 @@ namespace UnityEngine
 			Engine.StopCoroutines(this, c => c.m_methodName == methodName);
 		}
 
+		public void StopAllCoroutines()
+		{
+			Engine.StopCoroutines(this, c => true);
+		}
+
 		public void Invoke(string methodName, float time)
 		{
 			Engine.Invoke(this, methodName, time);
