@@ -305,8 +305,7 @@ namespace BBreaker
                 EnableMotor(false);
             }
 
-            Transform cachedTransform = m_transform;
-            cachedTransform.DOLocalMoveY(m_transform.localPosition.y - 1.0f, SCROLL_DOWN_DURATION).SetEase(Ease.OutCubic).OnComplete(OnUpdatedRow);
+            m_transform.DOLocalMoveY(m_transform.localPosition.y - 1.0f, SCROLL_DOWN_DURATION).SetEase(Ease.OutCubic).OnComplete(OnUpdatedRow);
         }
 
         /// <summary>
