@@ -404,7 +404,7 @@ namespace BBreaker
             }
         }
 
-        protected virtual void UpdateColor(int color)
+        protected virtual void UpdateColor(int colorIndex)
         {
         }
 

@@ -103,11 +103,11 @@ namespace BBreaker
             }
         }
 
-        protected override void UpdateColor(int color)
+        protected override void UpdateColor(int colorIndex)
         {
-            base.UpdateColor(color);
+            base.UpdateColor(colorIndex);
 
-            Color brickColor = Configure.Instance.GetBrickColor(color);
+            Color brickColor = Configure.Instance.GetBrickColor(colorIndex);
             // The current alpha is kept so recolouring during a fade does not make the piece
             // suddenly opaque.
             brickColor.a = m_renderer.color.a;
@@ -120,7 +120,7 @@ namespace BBreaker
 
             if (m_useTextColor && m_durabilityText)
             {
-                brickColor = Configure.Instance.GetTextColor(color);
+                brickColor = Configure.Instance.GetTextColor(colorIndex);
                 brickColor.a = m_durabilityText.color.a;
                 m_durabilityText.color = brickColor;
             }
