@@ -207,10 +207,10 @@ namespace BBreaker
                 m_coverRenderer.gameObject.SetActive(true);
                 if (!m_isFirstCovered)
                 {
-                    float starDuration = 0.35f;
-                    m_coverRenderer.DOFade(1f, starDuration);
+                    float duration = 0.35f;
+                    m_coverRenderer.DOFade(1f, duration);
                     m_coverRenderer.transform.localScale = Vector3.one * 1.5f;
-                    m_coverRenderer.transform.DOScale(1.0f, starDuration);
+                    m_coverRenderer.transform.DOScale(1.0f, duration);
                 }
                 else
                 {
