@@ -99,7 +99,7 @@ namespace BBreaker
 
             if (m_durabilityText)
             {
-                m_durabilityText.text = "" + durability.ToString("n0");
+                m_durabilityText.text = durability.ToString("n0");
             }
         }
 
