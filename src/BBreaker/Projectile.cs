@@ -68,8 +68,8 @@ namespace BBreaker
                     // 200. Example: durability 100 at power 0.3 gives 30; durability 1000 gives
                     // 200.
                     int t_damage = (int)(m_target.CurDurability * m_power);
-                    t_damage = Mathf.Max(5, t_damage);
-                    t_damage = Mathf.Min(200, t_damage);
+                    t_damage = Mathf.Max(Configure.BOMB_MIN_POWER, t_damage);
+                    t_damage = Mathf.Min(Configure.BOMB_MAX_POWER, t_damage);
 
                     // The projectile never destroys its target. If the damage would reach the
                     // durability, it is reduced to leave 1 point; a target already at 1 takes no
