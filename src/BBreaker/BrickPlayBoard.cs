@@ -553,7 +553,7 @@ namespace BBreaker
         {
             int topRow = LevelData.GetTopRow();
 
-            for (int checkingRow = m_level.m_scrollPos + 11 - 3; m_level.m_scrollPos <= checkingRow; --checkingRow)
+            for (int checkingRow = m_level.m_scrollPos + LevelData.FIELD_ROW - 3; m_level.m_scrollPos <= checkingRow; --checkingRow)
             {
                 if (0 <= checkingRow && checkingRow <= topRow && !m_level[checkingRow].IsClear())
                 {
@@ -573,7 +573,7 @@ namespace BBreaker
             int topRow = LevelData.GetTopRow();
             int startBuildBottomRow = 7;
 
-            for (int checkingRow = m_level.m_scrollPos + startBuildBottomRow; checkingRow < m_level.m_scrollPos + 11; ++checkingRow)
+            for (int checkingRow = m_level.m_scrollPos + startBuildBottomRow; checkingRow < m_level.m_scrollPos + LevelData.FIELD_ROW; ++checkingRow)
             {
                 if (0 <= checkingRow && checkingRow <= topRow)
                 {
@@ -812,7 +812,7 @@ namespace BBreaker
                     m_psSpeedUp.Play();
                 }
 
-                Time.timeScale = 2.0f;
+                Time.timeScale = Configure.SPEED_UP_TIME_SCALE;
                 IsActivatedSpeedUp = true;
             }
         }
@@ -941,7 +941,7 @@ namespace BBreaker
                 ComboCount++;
                 // Score grows with the running combo, e.g. value 3 on the 4th hit in a row gives
                 // 10 * 3 * 4 = 120. ComboCount is reset to zero when a phase ends or is reset.
-                int colScore = 10 * value * ComboCount;
+                int colScore = Configure.SCORE_PER_BRICK * value * ComboCount;
                 Score += colScore;
 
                 if (null != OnUpdateScoreCallback)
@@ -1182,7 +1182,7 @@ namespace BBreaker
                 }
             }
 
-            for (int j = 0; j < 9; ++j)
+            for (int j = 0; j < LevelData.MAX_COLUMN; ++j)
             {
                 if (null != lastActiveRow && lastActiveRow[j].m_entity && lastActiveRow[j].m_entity is Supporter)
                 {
@@ -1218,7 +1218,7 @@ namespace BBreaker
 
         public void AddAddTemporaryBall()
         {
-            m_launcher.AddTemporaryBall(0.7f, false);
+            m_launcher.AddTemporaryBall(Configure.ADD_BALL_INCREASE, false);
         }
 
         public void ResetPhase()
