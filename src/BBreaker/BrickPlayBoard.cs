@@ -356,13 +356,11 @@ namespace BBreaker
             
             if (cell is Destroyable)
             {
-                Destroyable d = cell as Destroyable;
-                d.SetDurability(slot.m_durability);
+                (cell as Destroyable).SetDurability(slot.m_durability);
             }
             else if (cell is Supporter)
             {
-                Supporter s = cell as Supporter;
-                m_supporterList.Add(s);
+                m_supporterList.Add(cell as Supporter);
 
                 var warp = cell.GetComponent<BBreaker.Function.Warp>();
                 if (null != warp && warp.m_warpType == BBreaker.Function.Warp.WarpType.Out)
