@@ -680,7 +680,7 @@ namespace BBreaker
 
         public Vector3 GetSlotPosition(int x, int y)
         {
-            return new Vector3(Left + (float)x, Bottom + (float)y);
+            return new Vector3(Left + x, Bottom + y);
         }
         
         public GameObject SpawnVfx(int x, int y, GameObject prefab)
