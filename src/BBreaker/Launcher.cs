@@ -291,7 +291,7 @@ public class Launcher : StateMachine
 		// active balls at a rate of 0.3 gives 3, which is raised to 5. The new balls are added to
 		// both lists, so cleanup can later remove them from the active list.
 		int ballCount = (int)( m_activeBalls.Count * growthRate );
-		ballCount = Mathf.Max( 5, ballCount );
+		ballCount = Mathf.Max( Configure.ADDBALL_MIN, ballCount );
 
 		for ( int i=0; i<ballCount; ++i ) {
 			Ball ball = CreateBall();

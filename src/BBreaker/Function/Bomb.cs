@@ -26,7 +26,7 @@ namespace BBreaker.Function
             }
             for (int i = 0; i < m_destroyableList.Count; ++i)
             {
-                m_destroyableList[i].OnHit(200, true);
+                m_destroyableList[i].OnHit(Configure.BOMB_POWER, true);
             }
             m_destroyableList.Clear();
 
