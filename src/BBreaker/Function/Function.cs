@@ -54,45 +54,45 @@ namespace BBreaker.Function
 
             // RaycastAll never returns the collider the ray starts inside, so the owner's own
             // collider can still appear; it is filtered out below by comparing with m_owner.
-            RaycastHit2D[] ret = Physics2D.RaycastAll(m_transform.position, Vector3.right,
+            RaycastHit2D[] hits = Physics2D.RaycastAll(m_transform.position, Vector3.right,
                                     float.PositiveInfinity, 1 << SystemBehaviour<Configure>.Instance.m_destroyableLayer);
 
-            for (int i = 0; i < ret.Length; i++)
+            for (int i = 0; i < hits.Length; i++)
             {
-                Destroyable obj = ret[i].collider.GetComponent<Destroyable>();
-                if (null == obj)
+                Destroyable destroyable = hits[i].collider.GetComponent<Destroyable>();
+                if (null == destroyable)
                 {
                     // A hit collider may sit on a child object, so the Destroyable is looked up on
                     // its parent too. This assumes the collider has a parent transform; a root
                     // collider with no Destroyable would throw here.
-                    obj = ret[i].collider.transform.parent.GetComponent<Destroyable>();
+                    destroyable = hits[i].collider.transform.parent.GetComponent<Destroyable>();
                 }
 
                 // Skips the cell that owns this function so a piece never affects itself.
-                if (null != obj && obj != m_owner)
+                if (null != destroyable && destroyable != m_owner)
                 {
                     count++;
-                    container.Add(obj);
+                    container.Add(destroyable);
                 }
             }
 
             // The left ray is cast separately because a single ray covers only one direction;
             // together the two rays cover the whole row through this position.
-            ret = Physics2D.RaycastAll(m_transform.position, Vector3.left,
+            hits = Physics2D.RaycastAll(m_transform.position, Vector3.left,
                                     float.PositiveInfinity, 1 << SystemBehaviour<Configure>.Instance.m_destroyableLayer);
 
-            for (int i = 0; i < ret.Length; i++)
+            for (int i = 0; i < hits.Length; i++)
             {
-                Destroyable obj = ret[i].collider.GetComponent<Destroyable>();
-                if (null == obj)
+                Destroyable destroyable = hits[i].collider.GetComponent<Destroyable>();
+                if (null == destroyable)
                 {
-                    obj = ret[i].collider.transform.parent.GetComponent<Destroyable>();
+                    destroyable = hits[i].collider.transform.parent.GetComponent<Destroyable>();
                 }
 
-                if (null != obj && obj != m_owner)
+                if (null != destroyable && destroyable != m_owner)
                 {
                     count++;
-                    container.Add(obj);
+                    container.Add(destroyable);
                 }
             }
 
@@ -109,41 +109,41 @@ namespace BBreaker.Function
             // Same as the horizontal search, but casts up and down to cover the whole column.
             int count = 0;
 
-            RaycastHit2D[] ret = Physics2D.RaycastAll(m_transform.position, Vector3.up,
+            RaycastHit2D[] hits = Physics2D.RaycastAll(m_transform.position, Vector3.up,
                                     float.PositiveInfinity, 1 << SystemBehaviour<Configure>.Instance.m_destroyableLayer);
 
-            for (int i = 0; i < ret.Length; i++)
+            for (int i = 0; i < hits.Length; i++)
             {
-                Destroyable obj = ret[i].collider.GetComponent<Destroyable>();
-                if (null == obj)
+                Destroyable destroyable = hits[i].collider.GetComponent<Destroyable>();
+                if (null == destroyable)
                 {
-                    obj = ret[i].collider.transform.parent.GetComponent<Destroyable>();
+                    destroyable = hits[i].collider.transform.parent.GetComponent<Destroyable>();
                 }
 
-                if (null != obj && obj != m_owner)
+                if (null != destroyable && destroyable != m_owner)
                 {
                     count++;
-                    container.Add(obj);
+                    container.Add(destroyable);
                 }
             }
 
             // The downward cast completes the column; hits are appended, so the container keeps
             // the upward results.
-            ret = Physics2D.RaycastAll(m_transform.position, Vector3.down,
+            hits = Physics2D.RaycastAll(m_transform.position, Vector3.down,
                                     float.PositiveInfinity, 1 << SystemBehaviour<Configure>.Instance.m_destroyableLayer);
 
-            for (int i = 0; i < ret.Length; i++)
+            for (int i = 0; i < hits.Length; i++)
             {
-                Destroyable obj = ret[i].collider.GetComponent<Destroyable>();
-                if (null == obj)
+                Destroyable destroyable = hits[i].collider.GetComponent<Destroyable>();
+                if (null == destroyable)
                 {
-                    obj = ret[i].collider.transform.parent.GetComponent<Destroyable>();
+                    destroyable = hits[i].collider.transform.parent.GetComponent<Destroyable>();
                 }
 
-                if (null != obj && obj != m_owner)
+                if (null != destroyable && destroyable != m_owner)
                 {
                     count++;
-                    container.Add(obj);
+                    container.Add(destroyable);
                 }
             }
 
@@ -175,21 +175,21 @@ namespace BBreaker.Function
             // A zero direction makes BoxCastAll act as an overlap test on the box itself. The box
             // size scales with lossyScale, so a size of 2 on a unit-scaled object covers a 2x2
             // area.
-            RaycastHit2D[] ret = Physics2D.BoxCastAll(m_transform.position, m_transform.lossyScale * size, 0, Vector2.zero, float.PositiveInfinity,
+            RaycastHit2D[] hits = Physics2D.BoxCastAll(m_transform.position, m_transform.lossyScale * size, 0, Vector2.zero, float.PositiveInfinity,
                                     1 << SystemBehaviour<Configure>.Instance.m_destroyableLayer);
 
-            for (int i = 0; i < ret.Length; i++)
+            for (int i = 0; i < hits.Length; i++)
             {
-                Destroyable obj = ret[i].collider.GetComponent<Destroyable>();
-                if (null == obj)
+                Destroyable destroyable = hits[i].collider.GetComponent<Destroyable>();
+                if (null == destroyable)
                 {
-                    obj = ret[i].collider.transform.parent.GetComponent<Destroyable>();
+                    destroyable = hits[i].collider.transform.parent.GetComponent<Destroyable>();
                 }
 
-                if (null != obj && obj != m_owner)
+                if (null != destroyable && destroyable != m_owner)
                 {
                     count++;
-                    container.Add(obj);
+                    container.Add(destroyable);
                 }
             }
 
