@@ -58,13 +58,13 @@ namespace BBreaker
 
                 for (int i = 1; i < m_guideElementCount; i++)
                 {
-                    Transform obj = Instantiate(m_guideSample).transform;
-                    obj.transform.position = Vector3.zero;
+                    Transform dot = Instantiate(m_guideSample).transform;
+                    dot.transform.position = Vector3.zero;
                     // Copies share the sample's parent and scale, so they render in the same
                     // space.
-                    obj.transform.parent = m_guideSample.transform.parent;
-                    obj.transform.localScale = m_guideSample.transform.localScale;
-                    m_guideLineDots.Add(obj);
+                    dot.transform.parent = m_guideSample.transform.parent;
+                    dot.transform.localScale = m_guideSample.transform.localScale;
+                    m_guideLineDots.Add(dot);
                 }
             }
         }
