@@ -62,8 +62,8 @@ namespace BBreaker.Action
             // gives t = 0.25. A zero duration skips straight to the final alpha.
             if((curTime - m_startTime) < m_duration)
             {
-                float duration = (curTime - m_startTime) / m_duration;
-                float alpha = Mathf.SmoothStep(m_fromAlpha, m_toAlpha, duration);
+                float t = (curTime - m_startTime) / m_duration;
+                float alpha = Mathf.SmoothStep(m_fromAlpha, m_toAlpha, t);
                 SetAlpha(alpha);
             }
             else
