@@ -116,14 +116,14 @@ namespace BBreaker {
 			if(PBrick.LevelData.Mode.Stage == m_mode) {
 				RectTransform progressBar = m_ratingProgressBar.gameObject.GetComponent<RectTransform>();
 				float sliderWidth = progressBar.sizeDelta.x;
-				float rightSide = -sliderWidth * 0.5f;
+				float leftEdge = -sliderWidth * 0.5f;
 				float maxRatingValue = SystemBehaviour<Configure>.Instance.GetPlayRatingValue(PlayRating.Step3);
 				// Exactly three indicators are assumed, so both arrays need at least three
 				// entries.
 				for(int i = 0; i < 3; ++i) {
 					if(m_ratingIndicators[i]) {
 						float value = sliderWidth * SystemBehaviour<Configure>.Instance.GetPlayRatingValue((PlayRating)i) / maxRatingValue;
-						m_ratingIndicators[i].localPosition = new Vector2(rightSide + value, 0.0f);
+						m_ratingIndicators[i].localPosition = new Vector2(leftEdge + value, 0.0f);
 					}
 					if(m_ratingIndicatorVfxs[i]) {
 						m_ratingIndicatorVfxs[i].SetActive(false);
