@@ -655,7 +655,6 @@ namespace BBreaker {
 					
 					UIRewardMessage rewardMsg = UIManager.Instance.Open<UIRewardMessage>("RewardMessage", rewardData);
 					rewardMsg.OnClosedCallback = delegate() {		
-						Vector3 anchorPosition = Vector3.zero;	
 						ItemInstanceInfo itemInfoInAnchor = null;
 						// Finds the item slot the reward icon should fly into. If no slot matches,
 						// no collect animation plays and the reward stays visible.
