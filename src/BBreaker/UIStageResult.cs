@@ -54,8 +54,8 @@ namespace BBreaker
             // Only the progress within the current cycle counts; for example, with 10 stars per
             // reward and 23 stars collected, the progress is 3/10 = 0.3. A zero
             // m_starCountToReward would throw here.
-            int remainderStars = (PlayerManager.BeforeStarPoints % Configure.Instance.m_starCountToReward);
-            return Mathf.Min((((float)remainderStars) / (float)Configure.Instance.m_starCountToReward), 1.0f);
+            int remainderStars = PlayerManager.BeforeStarPoints % Configure.Instance.m_starCountToReward;
+            return Mathf.Min((float)remainderStars / Configure.Instance.m_starCountToReward, 1.0f);
         }
 
         private void PrepareStarCollection()
@@ -77,8 +77,8 @@ namespace BBreaker
             // to StarPoints by the end of the animation.
             PlayerManager.BeforeStarPoints = PlayerManager.BeforeStarPoints + amount;
 
-            int remainderStars = (PlayerManager.BeforeStarPoints % Configure.Instance.m_starCountToReward);
-            var progress = ((float)remainderStars) / (float)Configure.Instance.m_starCountToReward;
+            int remainderStars = PlayerManager.BeforeStarPoints % Configure.Instance.m_starCountToReward;
+            var progress = (float)remainderStars / Configure.Instance.m_starCountToReward;
 
             // A remainder of zero means this star completed a cycle. For example, with 10 stars
             // per reward, collecting the 20th star grants the final reward.
