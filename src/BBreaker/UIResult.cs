@@ -160,7 +160,7 @@ namespace BBreaker
 			// Review prompt fires at most once per player: only on a cleared stage-mode level of
 			// 20 or higher while online, and the flag is saved before asking so a crash cannot
 			// repeat it.
-			if(IsClear && !PlayerManager.IsAssessmentComplete && Application.internetReachability != NetworkReachability.NotReachable && 20 <= CurrentLevel)
+			if(IsClear && !PlayerManager.IsAssessmentComplete && Application.internetReachability != NetworkReachability.NotReachable && Configure.ASSESMENT_LEVEL <= CurrentLevel)
 			{
 				if(NorlaZa.AlviRix.PBrick.LevelData.Mode.Stage.ToString().ToLower() == Mode)
 				{
@@ -187,7 +187,7 @@ namespace BBreaker
         {
             // Interstitial is skipped when a rewarded ad or review prompt ran in this panel, and
             // for players whose last level is 10 or below.
-            if (!m_adverstising && 10 < PlayerManager.GetLastLevel())
+            if (!m_adverstising && Configure.MIN_INTERSTITIAL_ADS_STAGE < PlayerManager.GetLastLevel())
             {
                 SystemBehaviour<ADManager>.Instance.ShowInterstitial("Game", false, (result) =>
                 {
