@@ -52,7 +52,7 @@ namespace BBreaker
             // Arguments[0] is required and holds the retry count. Each retry adds 100 to the
             // price, so a base price of 300 with 2 retries costs 500.
             int retryCount = Convert.ToInt32(Arguments[0]);
-            m_price = m_item.m_price + 100 * retryCount;
+            m_price = m_item.m_price + Configure.CONTINUE_INC_COST * retryCount;
 
             m_gamePointsText.text = string.Format("{0:n0}", m_price);
 
