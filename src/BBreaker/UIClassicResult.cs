@@ -18,7 +18,7 @@ namespace BBreaker
             m_level.InitValue(0);
 
             m_score.SetValue(Score, 1f);
-            m_level.SetValue((CurrentLevel), 1f);
+            m_level.SetValue(CurrentLevel, 1f);
 
             // Sub groups appear 1.5 seconds after opening, after the 1-second count-up has
             // finished.
