@@ -37,10 +37,10 @@ namespace BBreaker
 		protected LevelData LoadLevelImpl(int levelGroup)
 		{
 			// Random pick one level per group.
-			var i = (levelGroup - 1) * LEVEL_PER_GROUP + 1 + UnityEngine.Random.Range(0, LEVEL_PER_GROUP);
+			var level = (levelGroup - 1) * LEVEL_PER_GROUP + 1 + UnityEngine.Random.Range(0, LEVEL_PER_GROUP);
 			
-            DORRATO.Log.Trace("Load classic level: " + i);
-            return LevelManager.Instance.LoadLevel(m_playMode, i);
+            DORRATO.Log.Trace("Load classic level: " + level);
+            return LevelManager.Instance.LoadLevel(m_playMode, level);
 		}
 
 		protected override bool LoadLevel(int level)
@@ -170,14 +170,14 @@ namespace BBreaker
 		{
 			// Update achievement.
 			PlayerManager.UpdateBestScore(Mode, (uint)m_score);
-			var l = PlayerManager.UpdateBestLevel(Mode, m_playBoard.Phase);
+			var bestLevel = PlayerManager.UpdateBestLevel(Mode, m_playBoard.Phase);
 
 			// Reporting in leaderboards.
-			Configure.Instance.ReportScore("Classic", l, result => {});
+			Configure.Instance.ReportScore("Classic", bestLevel, result => {});
 
 			// Cumulative.
-			var cs = PlayerManager.AddCumulativeScore(Mode, (uint)m_score);
-			Configure.Instance.ReportScore("CumulativeClassicScore", cs, result => {});
+			var cumulativeScore = PlayerManager.AddCumulativeScore(Mode, (uint)m_score);
+			Configure.Instance.ReportScore("CumulativeClassicScore", cumulativeScore, result => {});
 
 			UIManager.Instance.Open("ClassicResult", Mode, true, m_playBoard.Phase, m_score);
 

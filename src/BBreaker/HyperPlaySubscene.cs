@@ -50,8 +50,8 @@ namespace BBreaker
 			PlayerManager.UpdateBestScore(Mode, (uint)m_score);
 
 			// Cumulative.
-			var cs = PlayerManager.AddCumulativeScore(Mode, (uint)m_score);
-			Configure.Instance.ReportScore("Cumulative100Score", cs, result => {});
+			var cumulativeScore = PlayerManager.AddCumulativeScore(Mode, (uint)m_score);
+			Configure.Instance.ReportScore("Cumulative100Score", cumulativeScore, result => {});
 
 			UIManager.Instance.Open("Ball100Result", Mode, true, 1, m_score);
 			base.ShowResult(true);
