@@ -78,7 +78,7 @@ namespace BBreaker
 				level.IsStored = false;
 
 				// Focus to end of level data.
-				level.m_scrollPos = -11 + levelData.GetBottomRow() + 2;
+				level.m_scrollPos = -LevelData.FIELD_ROW + levelData.GetBottomRow() + 2;
 			}
 			
 			return level;
