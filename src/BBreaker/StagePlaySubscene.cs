@@ -83,7 +83,7 @@ namespace BBreaker
 				var cumulativeStageScore = PlayerManager.AddCumulativeScore (Mode, (uint)m_totalBrickScore);
 
 				SystemBehaviour<Configure>.Instance.ReportScore("Stars", stars, (result) => {});
-				SystemBehaviour<Configure>.Instance.ReportScore("CumulativeStageScore", (long)cumulativeStageScore, (result) => {});
+				SystemBehaviour<Configure>.Instance.ReportScore("CumulativeStageScore", cumulativeStageScore, (result) => {});
 
 				SingletonBehaviour<UIManager>.Instance.Open ("StageResultSuccess", Mode, true, m_levelData.m_levelIndex, m_score, m_rating, m_ratingProgress);
 
