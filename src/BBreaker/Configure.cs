@@ -285,7 +285,7 @@ namespace BBreaker
 			}
 			
 			var mod = level - m_classMinDiffMode;
-			if (mod % 3 != 2) {
+			if (mod % m_classDiffModeInterval != 2) {
 				return null;
 			}
 			
