@@ -156,8 +156,8 @@ namespace BBreaker
         /// </summary>
         private static int GetWeekOfYear()
         {
-            var calendar = System.Globalization.CultureInfo.CurrentCulture;
-            return calendar.Calendar.GetWeekOfYear(System.DateTime.Now, System.Globalization.CalendarWeekRule.FirstDay, System.DayOfWeek.Monday);
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            return culture.Calendar.GetWeekOfYear(System.DateTime.Now, System.Globalization.CalendarWeekRule.FirstDay, System.DayOfWeek.Monday);
         }
 
         public static void Prepare()
