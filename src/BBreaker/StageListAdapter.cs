@@ -232,9 +232,9 @@ namespace BBreaker
         /// = 11. The scroll target is that row's item plus 2, clamped to the last item.
         /// </summary>
         public void ScrollToStage(int stage) {
-            int groupMax = SystemBehaviour<LevelManager>.Instance.GetMaxLevel(LevelData.Mode.Stage) / 20 * 4;
+            int rowCount = SystemBehaviour<LevelManager>.Instance.GetMaxLevel(LevelData.Mode.Stage) / 20 * 4;
 
-            int index = groupMax - (stage - 1) / 5 - 1;
+            int index = rowCount - (stage - 1) / 5 - 1;
             // Stages above the max level would give a negative row, so the row is clamped to 0.
             index = Mathf.Max(0, index);
             if (index < m_rowList.Count) {
