@@ -67,7 +67,7 @@ namespace DORRATO.UI
         public void SetNumber(int number)
         {
             int index = 0;
-            int queue = 0;
+            int digit = 0;
             int placeCount = 0;
             float totalWidth = 0;
             Vector3 position = Vector3.zero;
@@ -77,12 +77,12 @@ namespace DORRATO.UI
             // are dropped.
             while (0 < number && index < m_renderers.Count)
             {
-                queue = number % 10;
+                digit = number % 10;
                 number /= 10;
 
                 m_renderers[index].gameObject.SetActive(true);
                 m_renderers[index].sprite = null;
-                m_renderers[index].sprite = m_refSprites[queue];
+                m_renderers[index].sprite = m_refSprites[digit];
 
                 // Each glyph is taken as its texture width plus 10 px of padding, halved. A 40 px
                 // glyph gives a half size of 25, which is about 0.125 units before it and 0.25
