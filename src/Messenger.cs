@@ -62,9 +62,9 @@ public static class Messenger
 
         // Select is lazy. Each handler is invoked and its result passed to returnCall before the
         // next handler is invoked.
-        foreach( var del in returns.Select( d => d.Invoke() ) )
+        foreach( var result in returns.Select( d => d.Invoke() ) )
         {
-            returnCall.Invoke( del );
+            returnCall.Invoke( result );
         }
     }
 }
@@ -121,9 +121,9 @@ public static class Messenger<T>
 
         var returns = MessengerInternal.GetInvocationList<Func<T, TReturn>>( eventType );
 
-        foreach( var del in returns.Select( d => d.Invoke( arg1 ) ) )
+        foreach( var result in returns.Select( d => d.Invoke( arg1 ) ) )
         {
-            returnCall.Invoke( del );
+            returnCall.Invoke( result );
         }
     }
 }
@@ -180,9 +180,9 @@ public static class Messenger<T, U>
 
         var returns = MessengerInternal.GetInvocationList<Func<T, U, TReturn>>( eventType );
 
-        foreach( TReturn del in returns.Select( d => d.Invoke( arg1, arg2 ) ) )
+        foreach( TReturn result in returns.Select( d => d.Invoke( arg1, arg2 ) ) )
         {
-            returnCall.Invoke( del );
+            returnCall.Invoke( result );
         }
     }
 }
