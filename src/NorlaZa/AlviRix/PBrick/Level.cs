@@ -175,8 +175,7 @@ namespace NorlaZa.AlviRix.PBrick
                 Log.Error("Could not find cell - id: " + cellId);
                 return null;
             }
-            var prefab = s_cellDict[cellId];
-            return prefab;
+            return s_cellDict[cellId];
         }
 
         public static void Save(Level level)

@@ -85,14 +85,13 @@ namespace NorlaZa.AlviRix.PBrick
             }
 
             /// <summary>
-            /// The second argument is a column count despite its name; this builds a row of maxRow
-            /// slots instead of MAX_COLUMN.
+            /// Builds a row of columnCount slots instead of MAX_COLUMN.
             /// </summary>
-            public Row(int row, int maxRow)
+            public Row(int row, int columnCount)
             {
                 m_row = row;
-                m_slots = new LevelData.Slot[maxRow];
-                for (int i = 0; i < maxRow; ++i) {
+                m_slots = new LevelData.Slot[columnCount];
+                for (int i = 0; i < columnCount; ++i) {
                     m_slots[i] = new LevelData.Slot(m_row, i);
                 }
             }
@@ -349,8 +348,7 @@ namespace NorlaZa.AlviRix.PBrick
 
         public Level Instantiate()
         {
-            Level level = new Level(this);
-            return level;
+            return new Level(this);
         }
 
         /// <summary>
