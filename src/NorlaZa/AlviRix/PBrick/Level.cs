@@ -42,10 +42,10 @@ namespace NorlaZa.AlviRix.PBrick
         public class Row
         {
             /// <summary>
-            /// Replaced in the constructor by an array sized to the source row; the 9 only applies
-            /// to a Row created by deserialization.
+            /// Replaced in the constructor by an array sized to the source row; the MAX_COLUMN size
+            /// only applies to a Row created by deserialization.
             /// </summary>
-            public Slot[] m_columns = new Slot[9];
+            public Slot[] m_columns = new Slot[LevelData.MAX_COLUMN];
 
             public Row(LevelData.Row reference)
             {
