@@ -1,7 +1,3 @@
-using DORRATO.Generic;
-
-using Com.Google.Android.Gms.Games.Stats;
-
 /// <summary>
 /// Leaderboard and achievement ID constants for Google Play Games Services. The values must match
 /// the IDs registered with that service.
