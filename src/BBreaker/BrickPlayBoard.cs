@@ -815,7 +815,7 @@ namespace BBreaker
             }
         }
         
-        private void OnInactvateSpeedUp()
+        private void OnInactivateSpeedUp()
         {
             if (IsActivatedSpeedUp)
             {
@@ -910,7 +910,7 @@ namespace BBreaker
 
             foreach (var kv in m_entities)
             {
-                kv.Value.ResetoreState();
+                kv.Value.RestoreState();
             }
 
             m_destroyedEntities.Clear();
@@ -989,7 +989,7 @@ namespace BBreaker
         {
             if (IsActivatedSpeedUp)
             {
-                OnInactvateSpeedUp();
+                OnInactivateSpeedUp();
             }
         }
 
@@ -1214,7 +1214,7 @@ namespace BBreaker
             CheckPlayResult();
         }
 
-        public void AddAddTemporaryBall()
+        public void AddTemporaryBall()
         {
             m_launcher.AddTemporaryBall(Configure.ADD_BALL_INCREASE, false);
         }
@@ -1375,7 +1375,7 @@ namespace BBreaker
 
             if (IsActivatedSpeedUp)
             {
-                OnInactvateSpeedUp();
+                OnInactivateSpeedUp();
             }
 
             if (null != OnUpdateScoreCallback)

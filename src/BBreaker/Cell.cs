@@ -262,12 +262,12 @@ namespace BBreaker
             }
         }
 
-        public override void ResetoreState()
+        public override void RestoreState()
         {
-            base.ResetoreState();
+            base.RestoreState();
             for (int i = 0; i < m_actions.Length; i++)
             {
-                m_actions[i].ResetoreState();
+                m_actions[i].RestoreState();
             }
         }
 
@@ -459,14 +459,14 @@ namespace BBreaker
         /// Clears the link in both directions before going back to the pool, so the level slot does
         /// not point at a reused piece.
         /// </summary>
-        public override void OnInactiveResuable()
+        public override void OnInactiveReusable()
         {
             if(ReferedSlot != null)
             {
                 ReferedSlot.m_entity = null;
                 ReferedSlot = null;
             }
-            base.OnInactiveResuable();
+            base.OnInactiveReusable();
         }
 
         // Update is called once per frame

@@ -248,9 +248,9 @@ namespace BBreaker
             m_storedDurability = m_durability;
         }
 
-        public override void ResetoreState()
+        public override void RestoreState()
         {
-            base.ResetoreState();
+            base.RestoreState();
             // Restoring writes the cell id and stored durability back into the level slot, so the
             // slot matches the restored piece.
             if(ReferedSlot != null)

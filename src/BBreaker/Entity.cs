@@ -135,7 +135,7 @@ namespace BBreaker
 
         }
 
-        public virtual void OnInactiveResuable()
+        public virtual void OnInactiveReusable()
         {
 
         }
@@ -201,7 +201,7 @@ namespace BBreaker
         {
         }
 
-        public virtual void ResetoreState()
+        public virtual void RestoreState()
         {
         }
 

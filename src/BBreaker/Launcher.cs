@@ -134,7 +134,7 @@ public class Launcher : StateMachine
 
 	private bool      m_touched;
 
-	private Transform m_parentTranform;
+	private Transform m_parentTransform;
 
 	private RaycastHit m_raycastHit = new RaycastHit();
 
@@ -158,7 +158,7 @@ public class Launcher : StateMachine
 		}
 		else {
 			ball = ObjectPoolManager.InstantiateWithPool<Ball>( m_ballPrefab );
-			ball.transform.parent = m_parentTranform;
+			ball.transform.parent = m_parentTransform;
 			ball.transform.localScale = Vector3.one;
 			ball.onDropped = OnDroppedBall;
 		}
@@ -360,7 +360,7 @@ public class Launcher : StateMachine
 	public void Initialize( BrickPlayBoard board )
 	{
 		m_board = board;
-		m_parentTranform = board.m_ballLayer;
+		m_parentTransform = board.m_ballLayer;
 
 		m_guider.Initialize();
 	}
@@ -370,7 +370,7 @@ public class Launcher : StateMachine
 	{
 		m_paused = false;
 		EventMessenger.AddListener( Message.Resume, OnResume );
-		EventMessenger.AddListener( Message.Pause, OnPuase );
+		EventMessenger.AddListener( Message.Pause, OnPause );
 	}
 	//-------------------------------------------------------------------------
 	protected override void OnDisable()
@@ -380,13 +380,13 @@ public class Launcher : StateMachine
 		CleanupInvalidBalls();
 		CleanupBalls();
 
-		EventMessenger.RemoveListener( Message.Pause, OnPuase );
+		EventMessenger.RemoveListener( Message.Pause, OnPause );
 		EventMessenger.RemoveListener( Message.Resume, OnResume );
 
 		base.OnDisable();
 	}
 	//-------------------------------------------------------------------------
-	private void OnPuase()
+	private void OnPause()
 	{
 		m_paused = true;
 	}

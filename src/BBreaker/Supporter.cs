@@ -103,7 +103,7 @@ namespace BBreaker
         }
 
         /// <summary>
-        /// Stores the current state so that it can be restored by ResetoreState.
+        /// Stores the current state so that it can be restored by RestoreState.
         /// </summary>
         protected override void StoreCurrentState()
         {
@@ -123,9 +123,9 @@ namespace BBreaker
         /// <summary>
         /// Returns the status stored by StoreCurrentState to its original state.
         /// </summary>
-        public override void ResetoreState()
+        public override void RestoreState()
         {
-            base.ResetoreState();
+            base.RestoreState();
 
             IsTriggered = m_storedTriggered;
             m_usedCount = m_storedUsedCount;

@@ -752,7 +752,7 @@ namespace BBreaker {
 			if(m_addballItemInfo.Consume(m_mode, m_level, true)) {
 				ResetItemIndicators();
 				m_addBallButton.SetInteractable(false);
-				m_playBoard.AddAddTemporaryBall();
+				m_playBoard.AddTemporaryBall();
 			}
 		}
 		/// <summary>

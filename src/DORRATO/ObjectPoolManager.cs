@@ -223,7 +223,7 @@ namespace DORRATO
                 IReusableObject reusable = objectToDestroy.GetComponent<IReusableObject>();
                 if (null != reusable)
                 {
-                    reusable.OnInactiveResuable();
+                    reusable.OnInactiveReusable();
                 }
 
                 ObjectCacheHelper helper = objectToDestroy.GetComponent<ObjectCacheHelper>();

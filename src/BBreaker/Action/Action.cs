@@ -37,7 +37,7 @@ namespace BBreaker.Action
 
         }
 
-        public virtual void ResetoreState()
+        public virtual void RestoreState()
         {
 
         }

@@ -211,9 +211,9 @@ namespace BBreaker.Action
             m_storedMovePosition = m_movePosition;
         }
 
-        public override void ResetoreState()
+        public override void RestoreState()
         {
-            base.ResetoreState();
+            base.RestoreState();
 
             m_rightOrDown = m_storedRightOrDown;
             m_dstSpeed = m_storedDstSpeed;

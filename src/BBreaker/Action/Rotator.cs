@@ -58,9 +58,9 @@ namespace BBreaker.Action
             m_storedAngle = m_angle;
         }
 
-        public override void ResetoreState()
+        public override void RestoreState()
         {
-            base.ResetoreState();
+            base.RestoreState();
             // Only the angle is restored; the transform updates on the next Update, and only while
             // enabled.
             m_angle = m_storedAngle;

@@ -104,7 +104,7 @@ namespace BBreaker.Function
         /// <summary>
         /// This function is provided to find cell objects on the vertical way.
         /// </summary>
-        protected int GetDestroayableOnVertical(ref List<Destroyable> container)
+        protected int GetDestroyableOnVertical(ref List<Destroyable> container)
         {
             // Same as the horizontal search, but casts up and down to cover the whole column.
             int count = 0;
@@ -160,7 +160,7 @@ namespace BBreaker.Function
             // Hits are appended without removing duplicates, so a collider found by both the row
             // and the column search would be added twice.
             count += GetDestroyableOnHorizontal(ref container);
-            count += GetDestroayableOnVertical(ref container);
+            count += GetDestroyableOnVertical(ref container);
 
             return count;
         }
@@ -209,7 +209,7 @@ namespace BBreaker.Function
                     return GetDestroyableOnHorizontal(ref container);
 
                 case EffectiveRange.Vertical:
-                    return GetDestroayableOnVertical(ref container);
+                    return GetDestroyableOnVertical(ref container);
 
                 case EffectiveRange.Cross:
                     return GetDestroyableOnCross(ref container);

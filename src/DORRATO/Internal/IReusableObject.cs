@@ -6,6 +6,6 @@ namespace DORRATO.Internal
 	public interface IReusableObject
 	{
 		void OnActiveReusable();
-		void OnInactiveResuable();
+		void OnInactiveReusable();
 	}
 }
