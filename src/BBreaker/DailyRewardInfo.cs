@@ -12,9 +12,9 @@ namespace BBreaker
         public BBreaker.Data.DailyReward DailyReward;
 
         #region DORRATO.UI.Collection.CollectionViewItem
-        public override void UpdataData()
+        public override void UpdateData()
         {
-            base.UpdataData();
+            base.UpdateData();
 
             if(m_checkedObject)
             {

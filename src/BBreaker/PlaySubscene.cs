@@ -172,7 +172,7 @@ namespace BBreaker
 					m_playHud.OnResultFailed ();
 					SetState (STATE_END);
 				};
-				uiContinue.OnRemvoe3LineCallback = () => {
+				uiContinue.OnRemove3LineCallback = () => {
 					m_continueCount++;
 					m_playBoard.Remove3Lines ();
 				};

@@ -178,12 +178,12 @@ namespace BBreaker
             }
             else {
                 try {
-                    System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formmater = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                    formmater.Binder = new PlayerDataBinder();
+                    System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    formatter.Binder = new PlayerDataBinder();
                     // Malformed Base64 or a stored object of another type recreates the player too.
                     byte[] src = System.Convert.FromBase64String(playerData);
                     using (var stream = new System.IO.MemoryStream(src)) {
-                        s_instance = (Player)formmater.Deserialize(stream);
+                        s_instance = (Player)formatter.Deserialize(stream);
                         s_instance.Initialize();
                     }
                 }
@@ -203,10 +203,10 @@ namespace BBreaker
         {
             Log.Info("SAVE PLAYER");
 
-            System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formmater = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 
             using (var stream = new System.IO.MemoryStream()) {
-                formmater.Serialize(stream, s_instance);
+                formatter.Serialize(stream, s_instance);
                 // GetBuffer returns the whole internal buffer, which can be longer than the
                 // written data.
                 string mydata = System.Convert.ToBase64String(stream.GetBuffer());

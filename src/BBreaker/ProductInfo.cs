@@ -79,7 +79,7 @@ namespace BBreaker
 
         #region UI
 
-        protected virtual void UpdataData()
+        protected virtual void UpdateData()
         {
             if (this.m_iconImage)
             {
@@ -201,7 +201,7 @@ namespace BBreaker
         public void SetProduct(BBreaker.Data.Product product)
         {
             this.Product = product;
-            this.UpdataData();
+            this.UpdateData();
         }
 
         /// <summary>

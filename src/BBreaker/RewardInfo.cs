@@ -108,7 +108,7 @@ namespace BBreaker
         /// <summary>
         /// Reward must be set before this is called. Only OnUpdateText guards against null.
         /// </summary>
-        public virtual void UpdataData()
+        public virtual void UpdateData()
         {
             if (this.m_iconImage)
             {
@@ -123,7 +123,7 @@ namespace BBreaker
         public void SetReward(BBreaker.Data.Reward reward)
         {
             this.Reward = reward;
-            this.UpdataData();
+            this.UpdateData();
         }
 
         public virtual void OnCollect()

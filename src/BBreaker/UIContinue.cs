@@ -23,7 +23,7 @@ namespace BBreaker
 
         public Text m_gamePointsText;
 
-        public System.Action OnRemvoe3LineCallback;
+        public System.Action OnRemove3LineCallback;
 
         public GameObject m_itemGroup;
 
@@ -94,7 +94,7 @@ namespace BBreaker
         }
 
         public void OnContinue() {
-            if (null != OnRemvoe3LineCallback) {
+            if (null != OnRemove3LineCallback) {
 
                 if (PlayerManager.ConsumeItem(m_item, m_itemInstance, m_price)) {
                     // The closed callback is cleared so that a paid continue doesn't also trigger
@@ -104,7 +104,7 @@ namespace BBreaker
                     string position = string.Format("{0}_{1}", m_mode, m_level);
                     SystemBehaviour<DORRATO.AnalyticsManagecr>.Instance.UseItem(m_item.m_id, m_item.m_nameTag, position);
 
-                    OnRemvoe3LineCallback();
+                    OnRemove3LineCallback();
 
                     PlayerManager.Save();
                 }

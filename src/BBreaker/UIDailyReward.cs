@@ -103,7 +103,7 @@ namespace BBreaker
                 SingletonBehaviour<DORRATO.UI.UIManager>.Instance.Open<UIRewardMessage>("RewardMessage", info.Reward);
 
                 for (int i = 0; i < TableManager.Instance.GetInstance<DailyRewardTable>().Count && i < m_dailyRewards.Length; ++i) {
-                    m_dailyRewards[i].UpdataData();
+                    m_dailyRewards[i].UpdateData();
                 }
 
                 m_checked = true;

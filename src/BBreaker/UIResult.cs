@@ -38,7 +38,7 @@ namespace BBreaker
 		public Button m_noAdButton;
 		public CanvasGroup m_subInfoCanvas;
 
-		protected bool m_adverstising = false;
+		protected bool m_advertising = false;
 		protected CloseType m_closeType = CloseType.Home;
 
 		[Header("Rewrad Advertising")]
@@ -71,7 +71,7 @@ namespace BBreaker
 		protected override void OnOpen()
 		{
 			base.OnOpen();
-			m_adverstising	= false;
+			m_advertising	= false;
 			// Back key and every button handler stay blocked until ShowSubGroups finishes its
 			// fade, so input cannot close the panel mid-animation.
 			m_closeByBackkey = false;
@@ -166,7 +166,7 @@ namespace BBreaker
 				{
 					// Marks this close as ad-free so OnClose skips the interstitial on top of the
 					// review prompt.
-					m_adverstising = true;
+					m_advertising = true;
 					PlayerManager.IsAssessmentComplete = true;
 					PlayerManager.Save();
 
@@ -187,7 +187,7 @@ namespace BBreaker
         {
             // Interstitial is skipped when a rewarded ad or review prompt ran in this panel, and
             // for players whose last level is 10 or below.
-            if (!m_adverstising && Configure.MIN_INTERSTITIAL_ADS_STAGE < PlayerManager.GetLastLevel())
+            if (!m_advertising && Configure.MIN_INTERSTITIAL_ADS_STAGE < PlayerManager.GetLastLevel())
             {
                 SystemBehaviour<ADManager>.Instance.ShowInterstitial("Game", false, (result) =>
                 {
@@ -256,7 +256,7 @@ namespace BBreaker
 
 			SystemBehaviour<ADManager>.Instance.HideMiddleBanner();
 			// The returned flag suppresses the interstitial on close when a rewarded ad was shown.
-			m_adverstising = MainScene.Instance.ShowCommonRewardAdvertising(result => 
+			m_advertising = MainScene.Instance.ShowCommonRewardAdvertising(result => 
 			{
 				UpdateAssets();
 			});
