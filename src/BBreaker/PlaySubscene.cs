@@ -62,7 +62,7 @@ namespace BBreaker
 			base.OnActive (args);
 
             // args[0] is the level and args[1] the mode name; both must be present or this throws.
-            // The mode is lowercased here, but line 77 parses it without regard to case.
+            // The mode is lowercased here, but m_mode is parsed below without regard to case.
             CurrentLevel = Convert.ToInt32 (args [0]);
 			Mode = (args [1] as string).ToLower ();
 
