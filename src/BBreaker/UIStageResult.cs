@@ -155,7 +155,7 @@ namespace BBreaker
         #region Coroutine
         private IEnumerator ShowResult()
         {
-            // Without ads the screen waits 1.0s instead of 0.25s, presumably to leave room for the
+            // With ads the screen waits 1.0s instead of 0.25s, presumably to leave room for the
             // ad banner.
             if(PlayerManager.IsNoAds)
             {
